@@ -1,0 +1,174 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections.Generic;
+
+public class PupilItem : MonoBehaviour
+{
+    public Role role;
+    public Pupils pupils;
+    private int showType;
+    public int rank;
+    private Dictionary<string, string> setData;
+    public Gangs gangs;
+
+    public void showMgr(Dictionary<string, string> data)
+    {
+        // A null config becomes an empty dictionary, but baseShow still reads the renMing, zizhi
+        // and equip keys and throws if they are missing.
+        if (data == null)
+        {
+            setData = new Dictionary<string, string>();
+        } else
+        {
+            setData = data;
+        }
+        baseShow();
+    }
+
+    void baseShow()
+    {
+        gameObject.SetActive(true);
+        transform.Find("name").Find("Text").GetComponent<Text>().text = role.name;
+        transform.Find("grade").GetComponent<Text>().text = role.getJingJie();
+        transform.Find("age").GetComponent<Text>().text = role.age + "/" + role.maxAge;
+        switch (setData["renMing"])
+        {
+            case "操作":
+                transform.Find("renMing").gameObject.SetActive(true);
+                transform.Find("renMing").Find("Text").GetComponent<Text>().text = "选择";
+                break;
+            case "灵根":
+                transform.Find("renMing").gameObject.SetActive(false);
+                string[] types = { "单灵根", "双灵根", "三灵根", "四灵根", "五灵根" };
+                // Root count 1-5 maps to the label; an empty lingGen list or one with more than 5
+                // entries goes out of range.
+                transform.Find("linggen").GetComponent<Text>().text = types[(role.lingGen.Count - 1)];
+                break;
+            default:
+                transform.Find("renMing").gameObject.SetActive(false);
+                break;
+        }
+        Text ZiZhiTxt = transform.Find("zizhi").GetComponent<Text>();
+        setText(ZiZhiTxt, role, setData["zizhi"]);
+        Text EquipTxt = transform.Find("equip").GetComponent<Text>();
+        setText(EquipTxt, role, setData["equip"]);
+    }
+
+    void setText(Text equipTxt, Role r, string type)
+    {
+        equipTxt.color = Color.white;
+        switch (type)
+        {
+            case "装备":
+                Item item;
+                if (r.equip != null && r.equip != "")
+                {
+                    equipTxt.text = r.equip;
+                    // Every non-empty equipment name must exist in preloadDic or the lookup
+                    // throws.
+                    item = GlobalStoreMgr.Instance.preloadDic[r.equip];
+                    equipTxt.color = GlobalDataMgr.Instance.levelColor[item.ItemRarity];
+                }
+                else
+                {
+                    equipTxt.text = "无";
+                }
+                break;
+            case "所需灵石":
+                equipTxt.text = pupils.getInviteValue(role) + "";
+                break;
+            case "总资质":
+                equipTxt.text = (role.qili + role.wuXing + role.tiZhi + role.xingYun) + "";
+                break;
+            case "效率加成":
+                // Needs a numeric "work" entry in the config data.
+                equipTxt.text = role.getXiaoLv(int.Parse(setData["work"])) + "%";
+                break;
+            case "战力":
+                equipTxt.text = role.getZhanLi() + "";
+                break;
+            case "状态":
+                equipTxt.text = (role.battleStatus*100).ToString("0.0") + "%";
+                break;
+            case "职位":
+                equipTxt.text = role.getWork();
+                break;
+            case "门派":
+                equipTxt.text = GlobalDataMgr.Instance.gangs[role.SuoShu].name;
+                break;
+            case "功法强度":
+                int count = 0;
+                foreach (var val in r.skills)
+                {
+                    int star = GlobalStoreMgr.Instance.preloadSkill[val].ItemRarity;
+                    // Rarity is squared so high-star skills outweigh many low ones: two 3-star
+                    // skills give 18, and one 5-star skill gives 25.
+                    count += star * star;
+                }
+                equipTxt.text = count + "";
+                break;
+            case "特性强度":
+                int tCount = 0;
+                foreach (var val in r.teXing)
+                {
+                    int star = GlobalStoreMgr.Instance.preloadFeature[val].ItemRarity;
+                    tCount += star * star;
+                }
+                equipTxt.text = tCount + "";
+                break;
+        }
+    }
+
+    public void operate()
+    {
+        if (pupils != null && pupils.playSelect != null)
+        {
+            pupils.playSelect(role);
+        }
+    }
+
+    /// <summary>
+    /// A role takes priority; a row holding only a sect opens the sect panel.
+    /// </summary>
+    public void more()
+    {
+        if (role != null)
+        {
+            GlobalUiMgr.Instance.infoJs.show(role);
+        } else if (gangs != null)
+        {
+            GlobalUiMgr.Instance.menpaiJs.show(gangs);
+        }
+    }
+
+    public void showRank(int type)
+    {
+        transform.Find("rank").gameObject.SetActive(true);
+        transform.Find("rank").GetComponent<Text>().text = rank + "";
+        if (type == 1)
+        {
+            Role r = role;
+            transform.Find("name").Find("Text").GetComponent<Text>().text = r.name;
+            transform.Find("action").GetComponent<Text>().text = GlobalDataMgr.Instance.gangs[r.SuoShu].name;
+            transform.Find("grade").GetComponent<Text>().text = r.getJingJie();
+            transform.Find("equip").GetComponent<Text>().text = r.getZhanLi()+"";
+            transform.Find("renMing").gameObject.SetActive(false);
+        }
+        else
+        {
+            Gangs r = gangs;
+            transform.Find("name").Find("Text").GetComponent<Text>().text = r.name;
+            transform.Find("action").GetComponent<Text>().text = r.pupils.Count + "";
+            transform.Find("grade").GetComponent<Text>().text = r.getZhanLi(false) + "";
+            // The player's own sect shows a fixed label in place of a relation value.
+            if (r.id == 1)
+            {
+                transform.Find("equip").GetComponent<Text>().text = "本门";
+            } else
+            {
+                transform.Find("equip").GetComponent<Text>().text = r.waiJiao+"";
+            }
+            transform.Find("renMing").gameObject.SetActive(false);
+        }
+    }
+}
