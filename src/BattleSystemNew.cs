@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Script.Tools;
+using CodingSeb.ExpressionEvaluator;
 using UnityEngine.UI;
 
 public class BattleSystemNew : MonoBehaviour {

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Script.Evlelor.Common.Scripts.ScriptableObject;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;

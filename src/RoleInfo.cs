@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Newtonsoft.Json;
-using UnityEngine.SceneManagement;
 using System.Linq;
 using System;
 using BestHTTP;
-using UnityEngine.Networking;
-using UnityEngine.Rendering;
 // 角色详情界面
 public class RoleInfo : BaseUI {
 	private float time;

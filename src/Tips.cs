@@ -2,7 +2,6 @@ using UnityEngine.UI;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using Script.Utils;
 
 /// <summary>
 /// One popup root whose child panels are shown one at a time through clearAll.

@@ -135,7 +135,7 @@ public class UnitQuick
     }
 
     //装备/特性/战斗状态/被动技能设置属性
-    public float setAttrUp(int type, float value)
+    public float setAttrUp(int type, float value = 0)
     {
         double danger = 0;
         //先处理数量阈值
@@ -167,7 +167,7 @@ public class UnitQuick
             foreach(string specAttributeKey in texing)
             {
                 // Each trait key must exist in preloadFeature or the indexer throws.
-                SpecAttribute specAttribute = GlobalStoreMgr.Instance.preloadFeature[specAttributeKey];
+                FeatureBase specAttribute = GlobalStoreMgr.Instance.preloadFeature[specAttributeKey];
                 foreach (var attribute in specAttribute.Attribute)
                 {
                     if (attribute.type == type)

@@ -4,9 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Script.Battle;
 using Sirenix.OdinInspector;
-using Damage;
 using Newtonsoft.Json;
-using DEV;
 using Script.Model;
 /// <summary>
 /// World-map panel showing the roaming divine beast, the monster nest and timed events, with entry

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Script.Utils;
 using Script.Model;
 using Script.Battle;
 using Sirenix.OdinInspector;

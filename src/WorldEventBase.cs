@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Script.Model;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "New Event", menuName = "Event/New BaseEvent")]

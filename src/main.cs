@@ -1,4 +1,3 @@
-using BestHTTP.SignalRCore.Encoders;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using static Script.Misc.Constants;
 namespace Script.Model
 {
     /// <summary>

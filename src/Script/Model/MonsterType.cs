@@ -1,4 +1,3 @@
-using Script.Misc;
 using UnityEngine;
 
 namespace Script.Model

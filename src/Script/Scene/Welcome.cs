@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Script.Misc;
 using Script.Scene;
 namespace Script.Scene
 {

@@ -1,3 +1,4 @@
+using CodingSeb.ExpressionEvaluator;
 namespace Script.Tools
 {
     /// <summary>
@@ -86,7 +87,7 @@ namespace Script.Tools
             object onInstance = null,
             string genericTypes = null,
             System.Func<string, System.Type[]> evaluateGenericTypes = null)
-            : base(name, evaluateFunc, args, evaluator, onInstance, genericTypes, evaluateGenericTypes) { }
+            : base(name, args, evaluator, onInstance, genericTypes, evaluateGenericTypes) { }
 
         public bool CancelEvaluation { get; set; }
     }

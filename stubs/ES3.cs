@@ -1,0 +1,52 @@
+// Stand-in for Easy Save 3 (ES3): keyed values kept in JSON files under Application.persistentDataPath,
+// each with its type, so that ES3.Load(key, file) gives back an object of the saved type.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+public static class ES3
+{
+    private const string DefaultFile = "SaveFile.es3";
+
+    private static string PathOf(string file) { return Path.Combine(Application.persistentDataPath, file); }
+
+    private static Dictionary<string, JObject> Read(string file)
+    {
+        var path = PathOf(file);
+        return File.Exists(path)
+            ? JsonConvert.DeserializeObject<Dictionary<string, JObject>>(File.ReadAllText(path))
+            : new Dictionary<string, JObject>();
+    }
+
+    public static void Save<T>(string key, T value) { Save(key, value, DefaultFile); }
+
+    public static void Save<T>(string key, T value, string file)
+    {
+        var entries = Read(file);
+        entries[key] = new JObject
+        {
+            ["__type"] = (value == null ? typeof(T) : value.GetType()).AssemblyQualifiedName,
+            ["value"] = value == null ? JValue.CreateNull() : JToken.FromObject(value),
+        };
+        File.WriteAllText(PathOf(file), JsonConvert.SerializeObject(entries));
+    }
+
+    public static object Load(string key) { return Load(key, DefaultFile); }
+
+    public static object Load(string key, string file)
+    {
+        if (!Read(file).TryGetValue(key, out var entry)) throw new KeyNotFoundException("Key \"" + key + "\" was not found in file \"" + file + "\"");
+        return entry["value"].ToObject(Type.GetType((string)entry["__type"]));
+    }
+
+    public static T Load<T>(string key) { return (T)Load(key, DefaultFile); }
+
+    public static T Load<T>(string key, T defaultValue) { return KeyExists(key) ? Read(DefaultFile)[key]["value"].ToObject<T>() : defaultValue; }
+
+    public static bool KeyExists(string key) { return KeyExists(key, DefaultFile); }
+
+    public static bool KeyExists(string key, string file) { return Read(file).ContainsKey(key); }
+}
