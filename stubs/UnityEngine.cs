@@ -42,6 +42,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool isAsset;
+        /// <summary>Supplied by the prefab stand-in rather than made by the game's code.</summary>
+        internal bool supplied;
         private bool active = true;
 
         public GameObject() : this("New Game Object") { }
@@ -156,7 +158,15 @@ namespace UnityEngine
         public Vector3 localScale = new Vector3(1, 1, 1);
 
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
-        public int childCount { get { return children.Count; } }
+        /// <summary>A supplied container is a prefab's row pool, which holds its template row.</summary>
+        public int childCount
+        {
+            get
+            {
+                if (children.Count == 0 && gameObject.supplied) AddEmptyChild("GameObject");
+                return children.Count;
+            }
+        }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -191,6 +201,7 @@ namespace UnityEngine
         internal Transform AddEmptyChild(string childName)
         {
             var go = new GameObject(childName, true);
+            go.supplied = true;
             go.transform.parentTransform = this;
             go.isAsset = gameObject.isAsset;
             children.Add(go.transform);
@@ -358,6 +369,7 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
             var go = new GameObject(src.name, true);
+            go.supplied = src.supplied;
             go.SetActive(src.activeSelf);
             map[src] = go;
             var st = (RectTransform)src.transform;
