@@ -188,7 +188,7 @@ public class GlobalDataMgr : Singleton<GlobalDataMgr>
         commonInt.Add("lastReload", -diziReload);
         commonInt.Add("lastStoreReload", -storeReload);
         commonInt.Add("caoYao", 0);
-        commonInt.Add("lingShi", 99999999);
+        commonInt.Add("lingShi", 10000);
         commonInt.Add("caiLiao", 0);
         commonInt.Add("people", 100);
         commonInt.Add("daDianLv", 1);

@@ -47,7 +47,7 @@ public class ManagersTest
         Assert.Contains("date: 第3年7月", o);
         Assert.Contains("follower: 100", o);
         Assert.Contains("草药:", o);
-        Assert.True(Last(o, "灵石:") > 99999999 + 2000);
+        Assert.True(Last(o, "灵石:") > 10000 + 2000);
         Assert.True(Last(o, "兽丹:") > 0);
     }
 
