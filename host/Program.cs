@@ -71,7 +71,13 @@ public static class Program
 
     static void Steps(int n)
     {
-        for (int i = 0; i < n; i++) Engine.Step();
+        for (int i = 0; i < n; i++)
+        {
+            // A request the game sent is answered before the next step (the server is local).
+            var wait = System.Diagnostics.Stopwatch.StartNew();
+            while (BestHTTP.HTTPManager.Pending > 0 && wait.Elapsed.TotalSeconds < 60) System.Threading.Thread.Sleep(2);
+            Engine.Step();
+        }
     }
 
     /// <summary>PATH: names from the scene root split by '/', "#N" the N-th child; a name also matches its "(Clone)".</summary>

@@ -119,8 +119,8 @@ namespace BestHTTP
         internal static readonly ConcurrentQueue<Action> finished = new ConcurrentQueue<Action>();
         internal static int inFlight;
 
-        /// <summary>Requests sent whose callbacks have not run yet.</summary>
-        public static int Pending => Volatile.Read(ref inFlight) + finished.Count;
+        /// <summary>Requests sent whose answers have not arrived yet (their callbacks are not queued).</summary>
+        public static int Pending => Volatile.Read(ref inFlight);
 
         /// <summary>Runs the callbacks of finished requests; call it on the game thread once per step.</summary>
         public static void OnUpdate()

@@ -1,7 +1,7 @@
 // Stand-in for the UniWebView package (in-game web page component used by WebManager.cs).
-// It renders nothing: it records the page it was asked to load and whether it was shown; the host
-// delivers the page's answer with Deliver("uniwebview://action?key=value&..."), which raises
-// OnMessageReceived.
+// It renders nothing: it records the page it was asked to load and whether it was shown, and prints
+// the page when shown; the host delivers the page's answer with
+// Deliver("uniwebview://action?key=value&..."), which raises OnMessageReceived.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,7 +15,11 @@ public class UniWebView : MonoBehaviour
 
     public void Load(string url) => Url = url;
 
-    public void Show() => Shown = true;
+    public void Show()
+    {
+        Shown = true;
+        Debug.Log("UniWebView shows " + Url);
+    }
 
     public void Deliver(string rawMessage) => OnMessageReceived?.Invoke(this, new UniWebViewMessage(rawMessage));
 }
