@@ -156,11 +156,14 @@ namespace UnityEngine
         public Vector3 localScale = new Vector3(1, 1, 1);
 
         public Transform parent { get { return parentTransform; } set { SetParent(value); } }
-        public int childCount { get { return children.Count; } }
+        /// <summary>An empty part made by the stand-in holds one row, as a prefab's list keeps its row template.</summary>
+        public int childCount { get { if (children.Count == 0 && standIn) AddEmptyChild("GameObject"); return children.Count; } }
+        internal bool standIn;
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            if (p == parentTransform) return; // the same parent keeps the child's place, as in Unity
             if (parentTransform != null) parentTransform.children.Remove(this);
             else Engine.roots.Remove(this);
             parentTransform = p;
@@ -192,6 +195,7 @@ namespace UnityEngine
         {
             var go = new GameObject(childName, true);
             go.transform.parentTransform = this;
+            go.transform.standIn = true;
             go.isAsset = gameObject.isAsset;
             children.Add(go.transform);
             return go.transform;
