@@ -123,8 +123,9 @@ public class LianYin : BaseUI
             }
             else if (type == 6)
             {
-                // Only roles that have no master yet (master <= 0) are listed.
-                if (role.master <= 0)
+                // Only roles that have no master yet (master <= 0) are listed, and not the master
+                // already chosen, so a role cannot become its own apprentice.
+                if (role.master <= 0 && role != shifu)
                 {
                     tf.Add(role);
                 }
