@@ -708,8 +708,8 @@ public class BattleSystemQuick : MonoBehaviour
         setRoleInfo(PlayerGo, playerUnit);
         setRoleInfo(EnemyGo, enemyUnit);
 
-        _battleLogic.addMenpaiFeature(playerUnit);
-        _battleLogic.addMenpaiFeature(enemyUnit);
+        BattleLog.text += _battleLogic.addMenpaiFeature(playerUnit);
+        BattleLog.text += _battleLogic.addMenpaiFeature(enemyUnit);
 
         //获取双方技能
         _playerSkillList = new List<BattleSkill>();
