@@ -593,9 +593,8 @@ public class BattleSystemQuick : MonoBehaviour
     /// <param name="curSkill">null=下一个技能 不为null可能取连击</param>
     private BattleSkill GetSkill(ref List<BattleSkill> skillList, BattleSkill curSkill)
     {
-        // The acting unit is found by comparing with _curPlaySkill; when both are null (the first
-        // pick) this selects playerUnit even for the enemy list.
-        var unit = (curSkill == _curPlaySkill) ? playerUnit : enemyUnit;
+        // The acting unit is the owner of the skill list.
+        var unit = (skillList == _playerSkillList) ? playerUnit : enemyUnit;
         if (!_battleLogic.canMove(unit))
             return null;
         //必须先攻击，在闲置，否则多时间的会被少时间的才会先放技能
@@ -915,28 +914,22 @@ public class BattleSystemQuick : MonoBehaviour
                     if (playerAtk <= enemyAtk)
                     {
                         _curPlaySkill = GetSkill(pause, _curPlaySkill.ReleaseTime + forceRC);
-                        // Both lines assign _curPlaySkill, so the second overwrites the first and
-                        // _curEnemySkill keeps its old skill.
-                        _curPlaySkill = GetSkill(pause, _curEnemySkill.ReleaseTime);
+                        _curEnemySkill = GetSkill(pause, _curEnemySkill.ReleaseTime);
                     }
                     else
                     {
                         _curPlaySkill = GetSkill(pause, _curPlaySkill.ReleaseTime);
-                        _curPlaySkill = GetSkill(pause, _curEnemySkill.ReleaseTime + forceRC);
+                        _curEnemySkill = GetSkill(pause, _curEnemySkill.ReleaseTime + forceRC);
                     }
                 }
                 else
                 {
                     //同归于尽，伤害叠加，可以致死
                     var boomBomb = (int)((playerAtk + enemyAtk) * 1.5);
-                    // The blast damage is applied once here and again inside the lethal branches
-                    // below, and the currentHP checks read HP after the first hit.
-                    playerUnit.TakeDamage(boomBomb);
-                    enemyUnit.TakeDamage(boomBomb);
                     BattleLog.text += "产生了大爆炸，";
                     if (boomBomb > playerUnit.currentHP && boomBomb > enemyUnit.currentHP)
                     {
-                        BattleLog.text += "产生了大爆炸，双方受到了<color=red><size=40>致命伤害</size></color>\n";
+                        BattleLog.text += "双方受到了<color=red><size=40>致命伤害</size></color>\n";
                         playerUnit.currentHP = 1;
                         enemyUnit.currentHP = 1;
                     }
@@ -961,10 +954,12 @@ public class BattleSystemQuick : MonoBehaviour
                     else
                     {
                         //都不死亡
+                        playerUnit.TakeDamage(boomBomb);
+                        enemyUnit.TakeDamage(boomBomb);
                         BattleLog.text += "双方受到了<color=red>" + boomBomb + "</color>伤害\n";
                     }
                     _curPlaySkill = GetSkill(pause, _curPlaySkill.ReleaseTime);
-                    _curPlaySkill = GetSkill(pause, _curEnemySkill.ReleaseTime);
+                    _curEnemySkill = GetSkill(pause, _curEnemySkill.ReleaseTime);
                 }
             }
             //法术碰撞后，会有剩余的技能一个时间是0
