@@ -171,6 +171,7 @@ namespace UnityEngine
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            if (p == parentTransform) return; // the same parent keeps the child's place, as in Unity
             if (parentTransform != null) parentTransform.children.Remove(this);
             else Engine.roots.Remove(this);
             parentTransform = p;
