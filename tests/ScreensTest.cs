@@ -108,7 +108,7 @@ public class ScreensTest
     [Fact]
     public void MarriageAndApprenticeshipShowInRoleInfo()
     {
-        var output = Play("call / main.openView 2", Admit, Admit, Admit, Admit, "call / main.openView 6",
+        var output = Play("months 3", "call / main.openView 2", Admit, Admit, Admit, Admit, "call / main.openView 6",
             "call LianYin LianYin.select 0", Admit, "call LianYin LianYin.select 1", Admit, "show LianYin", "call LianYin LianYin.jieHun",
             "call / main.openView 7", "call LianYin LianYin.select 5", Admit, "call LianYin LianYin.select 6", Admit, "show LianYin",
             "call LianYin LianYin.baishi", "call / main.openView 3", $"call {Rows}#0 PupilItem.more", "step", "show Info",
