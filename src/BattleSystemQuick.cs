@@ -91,6 +91,8 @@ public class BattleSystemQuick : MonoBehaviour
     public void testFight(Role player, Role enemy)
     {
         reload();
+        // A test fight reports to no one; processEnd would otherwise call a null or stale callback.
+        fightResult = (data) => { };
         transform.parent.gameObject.SetActive(true);
         this.player = player;
         this.enemy = enemy;
