@@ -517,6 +517,9 @@ namespace UnityEngine
             return asset;
         }
 
+        /// <summary>The Resources path a loaded asset came from (null for any other object).</summary>
+        internal static string PathOf(Object asset) { return cache.FirstOrDefault(e => ReferenceEquals(e.Value, asset)).Key; }
+
         public static T[] LoadAll<T>(string folder) where T : Object
         {
             var dir = Path.Combine(Root, folder);
