@@ -96,11 +96,11 @@ public class Setting : BaseUI
             Singleton<GlobalDataMgr>.Instance.diziReload = 1;
             Gangs newOne = new Gangs();
             newOne.pupils = new List<int>();
-            newOne.id = 99;
+            newOne.id = 100;
             newOne.name = "鬼王宗";
             newOne.comeFrom = "鬼";
-            // Dictionary.Add throws if id 99 already exists, so entering mode 4 a second time
-            // fails here.
+            // 99 is the monster nest's id. Dictionary.Add throws if id 100 already exists, so
+            // entering mode 4 a second time fails here.
             Singleton<GlobalDataMgr>.Instance.gangs.Add(newOne.id, newOne);
             Role t = new Role();
             t.name = "鬼王";
@@ -112,7 +112,7 @@ public class Setting : BaseUI
             Singleton<GlobalDataMgr>.Instance.setRoleId(t);
             // 加入门派
             newOne.join(t);
-            // The marking pass runs after the new sect is added, so it also marks sect 99.
+            // The marking pass runs after the new sect is added, so it also marks sect 100.
             foreach (KeyValuePair<int, Gangs> kv in Singleton<GlobalDataMgr>.Instance.gangs)
             {
                    Gangs roleIn = kv.Value;
