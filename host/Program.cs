@@ -18,6 +18,10 @@ public static class Program
         Console.OutputEncoding = Encoding.UTF8;
         TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
         root = new GameObject("Canvas");
+        // The scene's log holds its two hidden row templates, a fight row and a text row, ahead of the rows.
+        var log = root.transform.Find("BasePanel").Find("InfoScroll").Find("Viewport").Find("Content");
+        log.Find("pupilItem").gameObject.SetActive(false);
+        log.Find("Text").gameObject.SetActive(false);
         root.AddComponent<main>();
         root.AddComponent<Example>();
         string line;
