@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+public class SettingTest
+{
+    static string[] Play(params string[] commands) { return SaveTest.NewGame(0).Concat(commands).ToArray(); }
+
+    static Dictionary<int, Gangs> Sects(object save) { return (Dictionary<int, Gangs>)save.GetType().GetField("gangs").GetValue(save); }
+
+    [Fact]
+    public void SettingsPanelGuideAndChallengeModes()
+    {
+        using var casual = new HostSession();
+        var c = casual.Run(Play("call / main.openView 8", "show Setting", "call / main.openView 8", "show Setting",
+            "call Setting Setting.changeMode 3", "show Tip"));
+        Assert.Contains("> show Setting\nSetting(Clone)\n  gonglue\n    Text: 初级攻略\n> call / main.openView 8\n> show Setting\n> call", c);
+        Assert.Contains("des: 成就模式才可使用", c);
+
+        using var host = new HostSession();
+        var a = host.Run(SaveTest.NewGame(2).Concat(new[] { "call / main.openView 8", "show Setting", "call Setting Setting.ShowGonglue",
+            "show Setting/chengjiu", "call Setting Setting.changeMode 3", "show Tip", "quit" }).ToArray());
+        Assert.Contains("Text: 成就挑战", a);
+        Assert.Contains("> show Setting/chengjiu\nchengjiu", a);
+        Assert.Contains("des: 100年后开放", a);
+
+        // The game reaches year 100; a damaged-data marker is then saved, and later cleared.
+        Environment.SetEnvironmentVariable("GAME_DATA", host.GameData);
+        var save = ES3.Load("myData", "cundang.es3");
+        ((Dictionary<string, int>)save.GetType().GetField("commonInt").GetValue(save))["month"] = 1199;
+        ES3.Save("myData", save, "cundang.es3");
+        ES3.Save("shimoney", 888);
+        Assert.Contains("des: 数据损坏", host.Run("step", "call Setting Setting.changeMode 3", "show Tip"));
+        ES3.Save("shimoney", 0);
+
+        var b = host.Run("step", "call Setting Setting.changeMode 3", "step", "show BasePanel",
+            "call Tip Tips.showArchive", "show Tip", "call Setting Setting.changeMode 4", "quit");
+        Assert.Contains("【天降神兵】", b);
+        Assert.Contains("挑战 1</color>", b);
+        Assert.Contains("title: 唯吾独尊(难度1)-成就达成\n    men: 使用门派: 青云门(", b);
+        Assert.Contains("time: 使用时间: 101年", b);
+        var sects = Sects(ES3.Load("myData", "cundang.es3"));
+        var rivals = Sects(save).Where(g => g.Key > 1 && g.Key != Gangs.MONSTER_NEST_ID).ToList();
+        Assert.Equal(7, rivals.Count);
+        Assert.All(rivals, g => Assert.True(sects[g.Key].pupils.Count > g.Value.pupils.Count));
+        Assert.Contains(sects.Values, g => g.name == "鬼王宗");
+    }
+
+    [Fact]
+    public void RestartAsksThenClearsTheLogAndShowsTheWelcomeMenu()
+    {
+        using var host = new HostSession();
+        var o = host.Run(Play("months 1", "call / main.openView 8", "call Setting Setting.ClearData", "show", "call Tip Tips.clickYes", "step", "show"));
+        var asked = o.Substring(o.IndexOf("ClearData"), o.IndexOf("clickYes") - o.IndexOf("ClearData"));
+        Assert.Contains("des: 确定重新开始？(点击灰色区域取消)", asked);
+        Assert.Contains("Text(Clone)", asked);
+        Assert.DoesNotContain("Welcome(Clone)", asked);
+        var after = o.Substring(o.IndexOf("clickYes"));
+        Assert.DoesNotContain("Text(Clone)", after);
+        Assert.DoesNotContain("Setting(Clone)", after);
+        Assert.Contains("Welcome(Clone)\n    mode", after);
+    }
+}
