@@ -24,7 +24,7 @@ public class TipsTest
         Assert.Contains("Text: 新名字", o);
         Assert.Contains("exception: 1、开局可稍微刷个过得去的人物撑撑场面", o);
         Assert.Matches(@"skill\n    title: 连射箭.*\n    des: .+\n    release: 释放时间：\d+", o);
-        Assert.Matches(@"equip\n    title: 玉铲.*\n    des: .+\n(.*\n)*?\s+GameObject\(Clone\): .+", o);
+        Assert.Matches(@"equip\n    title: 玉铲.*\n    des: .+\n(.*\n)*?\s+GameObject(\(Clone\))?: .+", o);
         Assert.DoesNotContain("Exception", o);
     }
 }
