@@ -22,6 +22,9 @@ public static class Program
         var log = root.transform.Find("BasePanel").Find("InfoScroll").Find("Viewport").Find("Content");
         log.Find("pupilItem").gameObject.SetActive(false);
         log.Find("Text").gameObject.SetActive(false);
+        // The world panel and its event dialog sit beside BasePanel, hidden until opened.
+        root.transform.Find("World").gameObject.SetActive(false);
+        root.transform.Find("WorldEvent").gameObject.SetActive(false);
         root.AddComponent<main>();
         root.AddComponent<Example>();
         string line;

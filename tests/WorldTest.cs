@@ -8,11 +8,11 @@ using Xunit;
 
 public class WorldTest
 {
-    /// <summary>A new guest game in the host. The stand-in makes the scene's World panel open; its close button puts it in the scene's start state.</summary>
+    /// <summary>A new guest game in the host, with the world panel opened.</summary>
     static readonly string[] NewGame = {
         "step", "call Login Login.guestLogin", "call Welcome Welcome.selectMode 0",
         "set Welcome/create/InputField 青云门", "call Welcome Welcome.beginGame 101",
-        "call World World.hide", "call World World.show",
+        "call World World.show",
     };
 
     /// <summary>What the n-th run of the command printed.</summary>
