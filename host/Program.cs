@@ -56,7 +56,7 @@ public static class Program
                     Steps(parts.Length > 1 ? int.Parse(parts[1]) : 1);
                     break;
                 case "months":
-                    Steps(65 * int.Parse(parts[1]));
+                    Steps(66 * int.Parse(parts[1])); // 0.02 s steps add up to the 1.3 s month on the 66th
                     break;
                 case "show":
                     Show(parts.Length > 1 ? Resolve(parts[1]) : root.transform, 0);
