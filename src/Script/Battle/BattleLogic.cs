@@ -35,10 +35,6 @@ namespace Script.Battle
             }
             float eva = target.setStateUp(105, target.eva);
             float hit = setSkillAttrUp(106, orign.setAttrUp(106, 1f), skill);
-            if (hit <= 0)
-            {
-                return true;
-            }
             return UnityEngine.Random.Range(0, 1.0f) < eva / hit;
         }
 
