@@ -17,8 +17,8 @@ public class BattleTest
 
     static string After(string output, string command) => output.Substring(output.IndexOf("> " + command));
 
-    /// <summary>The mirror (grade 21) beats the picked pupil, leaving it under 60% status.</summary>
-    static string[] Tire(int row) => new[] { "call World World.jingXiangFight", Picker + row + " PupilItem.operate" };
+    /// <summary>A beast at grade 21 beats the picked pupil, leaving it under 60% status.</summary>
+    static string[] Tire(int row) => new[] { "call World World.randomBossFight", Picker + row + " PupilItem.operate" };
 
     [Fact]
     public void PlunderShowsTheFightAndRefusesATiredPupil()
