@@ -322,11 +322,11 @@ public class EventHappen{
 	 * 鬼王宗同化其他门派弟子
 	 */
 	private void guiSha(){
-		// The value is 1 to 8. A 1 means the sect with key 99 raids the player sect, and 2 to 8
+		// The value is 1 to 8. A 1 means 鬼王宗 (key 100) raids the player sect, and 2 to 8
 		// pick a sect to lose pupils.
 		int a = UnityEngine.Random.Range(1, 9);
 		if(a == 1){
-			fightBy(Singleton<GlobalDataMgr>.Instance.gangs[99]);
+			fightBy(Singleton<GlobalDataMgr>.Instance.gangs[100]);
 			return;
 		}
 		Gangs g = Singleton<GlobalDataMgr>.Instance.gangs[a];

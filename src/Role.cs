@@ -449,7 +449,7 @@ public class Role
 
     /// <summary>
     /// Order matters: the role leaves its gang and xieRen runs before it is dropped from roleIndex,
-    /// or moved to gang 99 in game mode 4.
+    /// or moved to 鬼王宗 (gang 100) in game mode 4.
     /// </summary>
     public void dead()
     {
@@ -475,7 +475,7 @@ public class Role
 
         if (UnityEngine.PlayerPrefs.GetInt("gameMode") == 4)
         {
-            int b = 99;
+            int b = 100;
             Singleton<GlobalDataMgr>.Instance.gangs[b].join(this);
         }
         else

@@ -14,7 +14,7 @@ public class ScreenRulesTest
     static GlobalUiMgr U => GlobalUiMgr.Instance;
 
     /// <summary>A new game as the host starts one (青云门, its master and elite pupil), time stopped.</summary>
-    static void NewGame(int seed)
+    internal static void NewGame(int seed)
     {
         Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(Path.GetTempPath(), "game-rules-" + Guid.NewGuid().ToString("N")));
         foreach (var g in Engine.Roots) UnityEngine.Object.DestroyImmediate(g);

@@ -61,4 +61,19 @@ public class SettingTest
         Assert.DoesNotContain("Setting(Clone)", after);
         Assert.Contains("Welcome(Clone)\n    mode", after);
     }
+
+    /// <summary>In mode 4 the dead join 鬼王宗, which guiSha also fights with, not the monster nest.</summary>
+    [Fact]
+    public void InGhostModeTheDeadJoinTheGhostSect()
+    {
+        ScreenRulesTest.NewGame(4);
+        UnityEngine.PlayerPrefs.SetInt("gameMode", 2);
+        GlobalDataMgr.Instance.commonInt["month"] = 99 * 12;
+        GlobalUiMgr.Instance.settingJs.changeMode(4);
+        var dead = GlobalDataMgr.Instance.roleIndex[GlobalDataMgr.Instance.gangs[1].pupils[1]];
+        dead.dead();
+        Assert.Equal("鬼王宗", GlobalDataMgr.Instance.gangs[100].name);
+        Assert.Contains(dead.id, GlobalDataMgr.Instance.gangs[100].pupils);
+        Assert.DoesNotContain(dead.id, GlobalDataMgr.Instance.gangs[Gangs.MONSTER_NEST_ID].pupils);
+    }
 }
