@@ -10,10 +10,7 @@ public class BattleTest
     const string Rows = "ranks/scroll/Viewport/Content/#";
     const string Picker = "call pupils/scroll/Viewport/Content/#";
 
-    static string[] NewGame(int origin, params string[] more) => new[] {
-        "step", "call Login Login.guestLogin", "call Welcome Welcome.selectMode 0",
-        "call Welcome Welcome.dropDownChange " + origin, "set Welcome/create/InputField 青云门",
-        "call Welcome Welcome.beginGame 101", "call / main.openView 1" }.Concat(more).ToArray();
+    static string[] NewGame(int origin, params string[] more) => HostSession.NewGame(0, origin, new[] { "call / main.openView 1" }.Concat(more).ToArray());
 
     static string After(string output, string command) => output.Substring(output.IndexOf("> " + command));
 

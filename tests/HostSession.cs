@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 
 /// <summary>
 /// Starts the host program, as a person does, with its own save folder, feeds it commands and
@@ -30,6 +31,11 @@ public class HostSession : IDisposable
         if (!process.WaitForExit(120000)) process.Kill();
         return output.Result + error.Result;
     }
+
+    /// <summary>A guest's new game in the given mode and origin sect, named 青云门, then the given commands.</summary>
+    public static string[] NewGame(int mode = 0, int origin = 0, params string[] more) =>
+        new[] { "step", "call Login Login.guestLogin", "call Welcome Welcome.selectMode " + mode, "call Welcome Welcome.dropDownChange " + origin,
+            "set Welcome/create/InputField 青云门", "call Welcome Welcome.beginGame 101" }.Concat(more).ToArray();
 
     /// <summary>Base URL of the server stand-in, when a test starts one.</summary>
     public string Server;

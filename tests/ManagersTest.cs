@@ -6,10 +6,7 @@ using Xunit;
 
 public class ManagersTest
 {
-    static readonly string[] NewGame = { "step", "call Login Login.guestLogin", "call Welcome Welcome.selectMode 0",
-        "set Welcome/create/InputField 青云门", "call Welcome Welcome.beginGame 101" };
-
-    static string[] With(params string[] more) => NewGame.Concat(more).ToArray();
+    static string[] With(params string[] more) => HostSession.NewGame(0, 0, more);
 
     /// <summary>The number after the last "label:" printed by show, e.g. "灵石:100000099".</summary>
     static long Last(string output, string label) =>

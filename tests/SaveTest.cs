@@ -11,8 +11,7 @@ public class SaveTest
 {
     public static string[] NewGame(int mode)
     {
-        return new[] { "step", "call Login Login.guestLogin", "call Welcome Welcome.selectMode " + mode,
-            "set Welcome/create/InputField 青云门", "call Welcome Welcome.beginGame 101", "step" };
+        return HostSession.NewGame(mode, 0, "step");
     }
 
     /// <summary>The pupils' names, or the storehouse's items on its three tabs, as the last look shows them.</summary>

@@ -11,8 +11,7 @@ public class ScreensTest
     static string Play(params string[] commands)
     {
         using var host = new HostSession();
-        var output = host.Run(new[] { "step", "call Login Login.guestLogin", "call Welcome Welcome.selectMode 0",
-            "set Welcome/create/InputField 青云门", "call Welcome Welcome.beginGame 101" }.Concat(commands).ToArray());
+        var output = host.Run(HostSession.NewGame(0, 0, commands));
         Assert.DoesNotContain("Exception", output);
         return output;
     }

@@ -9,11 +9,7 @@ using Xunit;
 public class WorldTest
 {
     /// <summary>A new guest game in the host, with the world panel opened.</summary>
-    static readonly string[] NewGame = {
-        "step", "call Login Login.guestLogin", "call Welcome Welcome.selectMode 0",
-        "set Welcome/create/InputField 青云门", "call Welcome Welcome.beginGame 101",
-        "call World World.show",
-    };
+    static readonly string[] NewGame = HostSession.NewGame(0, 0, "call World World.show");
 
     /// <summary>What the n-th run of the command printed.</summary>
     static string After(string output, string command, int n = 0)
