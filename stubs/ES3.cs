@@ -20,7 +20,7 @@ public static class ES3
     {
         ContractResolver = new FieldsResolver(),
         TypeNameHandling = TypeNameHandling.Auto,
-        Converters = { new AssetReference() },
+        Converters = { new Resources.AssetReference() },
     });
 
     private static string PathOf(string file) { return Path.Combine(Application.persistentDataPath, file); }
@@ -69,17 +69,6 @@ public static class ES3
         protected override List<MemberInfo> GetSerializableMembers(Type objectType)
         {
             return objectType.GetFields(BindingFlags.Instance | BindingFlags.Public).Where(f => !f.IsInitOnly).Cast<MemberInfo>().ToList();
-        }
-    }
-
-    /// <summary>An asset is written as its Resources path and read back as the loaded asset.</summary>
-    private class AssetReference : JsonConverter
-    {
-        public override bool CanConvert(Type objectType) { return typeof(UnityEngine.Object).IsAssignableFrom(objectType); }
-        public override void WriteJson(JsonWriter writer, object value, JsonSerializer s) { writer.WriteValue(Resources.PathOf((UnityEngine.Object)value)); }
-        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer s)
-        {
-            return reader.TokenType == JsonToken.String ? Resources.Load((string)reader.Value, objectType) : null;
         }
     }
 }

@@ -562,16 +562,15 @@ namespace UnityEngine
             return asset;
         }
 
-        /// <summary>Reads an asset field as the referenced asset's Resources path.</summary>
-        private class AssetReference : JsonConverter
+        /// <summary>An asset field is written and read as the referenced asset's Resources path.</summary>
+        internal class AssetReference : JsonConverter
         {
             public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer s)
             {
                 return reader.TokenType == JsonToken.String ? Load((string)reader.Value, objectType) : null;
             }
-            public override bool CanWrite { get { return false; } }
-            public override void WriteJson(JsonWriter writer, object value, JsonSerializer s) { throw new NotSupportedException(); }
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer s) { writer.WriteValue(PathOf((Object)value)); }
         }
     }
 
