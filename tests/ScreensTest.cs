@@ -126,7 +126,7 @@ public class ScreensTest
     public void RankingsListSectsAndRolesAndGoodwillRaisesRelations()
     {
         var output = Play("call / main.openView 1", "show ranks", "call ranks Pupils.showRank 1", "show ranks", "call ranks Pupils.showRank 2",
-            "call ranks/scroll/Viewport/Content/#7 PupilItem.more", "call Menpai Menpai.zhengYu", "step", "show Menpai");
+            "call ranks/scroll/Viewport/Content/#7 PupilItem.more", "call Menpai Menpai.zhengYu", "call / main.changeTimeStatus", "step", "show Menpai");
         var sects = After(output, "show ranks");
         Assert.Equal("12345678", string.Concat(All(sects, @"rank: (\d+)")));
         var power = All(sects, @"grade: (\d+)").Select(int.Parse).ToArray();
