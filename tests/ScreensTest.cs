@@ -71,7 +71,9 @@ public class ScreensTest
 
     /// <summary>
     /// The storehouse moves each drawn row under itemList and hides the earlier ones, so the shown
-    /// rows are the last: market 6 (#0-5), after the grant 5 (#6-10), the manual tab 1 (#11).
+    /// rows are the last: market 6 (#0-5), after the grant 5 (#6-10), the manual tab 1 (#11). The
+    /// manual goes to the master, who knows no skill yet (the elite pupil knows 连射箭, which the
+    /// market may offer).
     /// </summary>
     [Fact]
     public void StorehouseTeachesAManualFromTheMarket()
@@ -79,7 +81,7 @@ public class ScreensTest
         var output = Play("call / main.openView 5", "call StoreHouse/itemList/#3 ItemRow.itemOnclick", "show StoreHouse/itemDes",
             "call StoreHouse StorehouseManager.useItem", "call / main.openView 4", "call StoreHouse StorehouseManager.changeType 2",
             "call StoreHouse StorehouseManager.changeType 4", "call StoreHouse/itemList/#11 ItemRow.itemOnclick",
-            "call StoreHouse StorehouseManager.useItem", $"call {Rows}#1 PupilItem.operate", "show Tip",
+            "call StoreHouse StorehouseManager.useItem", $"call {Rows}#0 PupilItem.operate", "show Tip",
             "call StoreHouse StorehouseManager.changeType 4", "show StoreHouse/itemList");
         string skill = All(After(output, "show StoreHouse/itemDes"), @"使用后学会(\S+)，")[0];
         Assert.Matches("学会了功法 <color=#\\w+>" + skill + "<", After(output, "show Tip"));
@@ -126,7 +128,8 @@ public class ScreensTest
     public void RankingsListSectsAndRolesAndGoodwillRaisesRelations()
     {
         var output = Play("call / main.openView 1", "show ranks", "call ranks Pupils.showRank 1", "show ranks", "call ranks Pupils.showRank 2",
-            "call ranks/scroll/Viewport/Content/#7 PupilItem.more", "call Menpai Menpai.zhengYu", "call / main.changeTimeStatus", "step", "show Menpai");
+            "call ranks/scroll/Viewport/Content/#7 PupilItem.more", "call Menpai Menpai.zhengYu", "call / main.changeTimeStatus", "step", "show Menpai",
+            "call / main.openView 3", $"call {Rows}#0 PupilItem.more", "step", "show Info/zizhi/texing");
         var sects = After(output, "show ranks");
         Assert.Equal("12345678", string.Concat(All(sects, @"rank: (\d+)")));
         var power = All(sects, @"grade: (\d+)").Select(int.Parse).ToArray();
@@ -135,7 +138,8 @@ public class ScreensTest
         var roles = All(After(output, "show ranks", 1), @"equip: (\d+)").Select(int.Parse).ToArray();
         Assert.Equal(9, roles.Length);
         Assert.Equal(roles.OrderByDescending(p => p), roles);
-        Assert.Contains("关系: 10", After(output, "show Menpai"));
+        // A master with 交际花 makes goodwill 30% stronger.
+        Assert.Contains(After(output, "show Info/zizhi/texing").Contains("交际花") ? "关系: 13" : "关系: 10", After(output, "show Menpai"));
         Assert.DoesNotContain("青云门", After(output, "show Menpai"));
     }
 }
