@@ -100,15 +100,20 @@ public class ScreenRulesTest
         Assert.Equal(new[] { child }, D.tempRoleList);
     }
 
+    /// <summary>The turn of year 51 in the months grants the backup at the sect's top grade; it is sent once.</summary>
     [Fact]
     public void BackupFromAboveSendsTheGradeHeldOnce()
     {
         NewGame(4);
+        U.changeTimeStatus(1);
+        while (D.commonInt["month"] < 600) Engine.Step();
+        U.changeTimeStatus(0);
+        int grade = D.commonInt["canBackup"];
+        Assert.True(grade > 0);
         int before = D.gangs[1].pupils.Count;
-        D.commonInt["canBackup"] = 7;
         U.pupilsJs.tianJieZhiYuan();
         var sent = D.gangs[1].pupils.Skip(before).Select(id => D.roleIndex[id]).ToList();
-        Assert.Equal(new[] { 7, 7, 7 }, sent.Select(r => r.grade));
+        Assert.Equal(new[] { grade, grade, grade }, sent.Select(r => r.grade));
         Assert.Equal(0, D.commonInt["canBackup"]);
     }
 

@@ -34,19 +34,17 @@ public class ScreensTest
     }
 
     [Fact]
-    public void PupilListSortsOpensItsListsAndGetsTheBackupAfterFiftyYears()
+    public void PupilListSortsOpensItsListsAndRefusesTheBackupBeforeFiftyYears()
     {
         var output = Play("call / main.openView 2", Admit, Admit, Admit, "call / main.openView 3", "set pupils/dropdown 3",
             "call pupils Pupils.chooseSort", "show pupils/scroll", "call pupils Pupils.showChild", "show pupils/title",
-            "call pupils Pupils.showInvite", "show pupils/title", "call pupils Pupils.tianJieZhiYuan", "show Tip",
-            "months 615", "call pupils Pupils.tianJieZhiYuan", "show BasePanel/InfoScroll");
+            "call pupils Pupils.showInvite", "show pupils/title", "call pupils Pupils.tianJieZhiYuan", "show Tip");
         var left = All(After(output, "show pupils/scroll"), @"age: (\d+/\d+)").Select(a => a.Split('/').Select(int.Parse).Aggregate((x, y) => y - x)).ToArray();
         Assert.Equal(5, left.Length);
         Assert.Equal(left.OrderBy(z => z), left);
         Assert.Contains("弟子子女", After(output, "show pupils/title"));
         Assert.Contains("邀请高忠诚度弟子的好友", After(output, "show pupils/title", 1));
         Assert.Contains("上界很忙，每50年才能派一次", After(output, "show Tip"));
-        Assert.Equal(3, Regex.Matches(After(output, "show BasePanel/InfoScroll"), "上界派来了").Count);
     }
 
     /// <summary>Row 1 is the elite pupil a new sect starts with (three traits), row 2 the recruit.</summary>
