@@ -42,7 +42,7 @@ public class BattleTest
     {
         using var host = new HostSession();
         var o = host.Run(NewGame(0, new[] { "call " + Rows + "1 PupilItem.more", "call Menpai Menpai.tuXi", "show Tuxi",
-            "call Tuxi/scroll/Viewport/Content/#1 RelateItem.showBattleLog", "show BattlePanel/BattleLogic" }
+            "call Tuxi/scroll/Viewport/Content/#0 RelateItem.showBattleLog", "show BattlePanel/BattleLogic" }
             .Concat(Tire(1)).Concat(Tire(0)).Concat(new[] { "call " + Rows + "2 PupilItem.more", "call Menpai Menpai.tuXi", "show Tip" }).ToArray()));
         Assert.DoesNotContain("Exception", o);
         var report = After(o, "show Tuxi");

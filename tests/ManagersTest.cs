@@ -62,14 +62,11 @@ public class ManagersTest
     public void AppointedElderRaisesTheMineIncome()
     {
         using var host = new HostSession();
-        // The stand-in makes the row template on the list's first showing: the row is #1 then (#0 if a
-        // prefab template is given); operate on a row without a role does nothing.
         var o = host.Run(With("months 1", "show BasePanel/Resources/lingShi", "call BasePanel/build Build.renMing 3",
-            "show pupils", "call pupils/scroll/Viewport/Content/#0 PupilItem.operate",
-            "call pupils/scroll/Viewport/Content/#1 PupilItem.operate", "months 1", "show BasePanel/Resources/lingShi",
+            "show pupils", "call pupils/scroll/Viewport/Content/#0 PupilItem.operate", "months 1", "show BasePanel/Resources/lingShi",
             "call BasePanel/build Build.renMing 3", "show pupils"));
         Assert.Contains("title: 弟子任命", o);
-        long rate = Last(o.Substring(0, o.IndexOf("PupilItem.operate")), "equip: ");
+        long rate = long.Parse(Regex.Match(o.Substring(o.IndexOf("> show pupils")), @"equip: (\d+)").Groups[1].Value);
         Assert.True(rate > 0);
         var stones = Regex.Matches(o, @"灵石:(\d+)").Select(m => long.Parse(m.Groups[1].Value)).ToArray();
         Assert.Equal(100 * (100 + rate) / 100, stones[1] - stones[0]);
