@@ -883,9 +883,7 @@ public class BattleSystemQuick : MonoBehaviour
                 var atkMulti = 100.0f;
                 if (enemyAtk != 0)
                 {
-                    // Both values are int, so the ratio is integer division; it is then compared
-                    // with 0.5 and 2.
-                    atkMulti = (playerAtk / enemyAtk);
+                    atkMulti = ((float)playerAtk / enemyAtk);
                 }
                 BattleLog.text += "<color=#78cdd1>法术碰撞</color>,";
                 BattleLog.text = BattleLog.text.Replace(BATTLE_GEDANG, "");
@@ -1098,13 +1096,11 @@ public class BattleSystemQuick : MonoBehaviour
             {
                 damage *= 0.85;
             }
-            // def and atk are compared with integer division, so the ratio is rounded down; at
-            // ratio 4 and above both 0.85 cuts apply.
-            if (targetUnit.def / orignUnit.atk > 2)
+            if ((float)targetUnit.def / orignUnit.atk > 2)
             {
                 damage *= 0.85;
             }
-            if (targetUnit.def / orignUnit.atk > 3)
+            if ((float)targetUnit.def / orignUnit.atk > 3)
             {
                 damage *= 0.85;
             }
