@@ -29,13 +29,13 @@ public class EquipItem : Item
             if (v.operatorStr == OperatorStr.乘)
             {
                 // A multiplier shows as a percentage change, so 1.2 shows "+20%" and 0.8 shows "
-                // -20%" (the cast truncates).
+                // -20%".
                 if (v.value > 1f)
                 {
                     str = " +";
                 }
                 float val = (v.value - 1f) * 100f;
-                display = v.getTypeName() + str + (int)val + "%";
+                display = v.getTypeName() + str + (int)Math.Round(val) + "%";
             }
             else
             {
@@ -51,7 +51,7 @@ public class EquipItem : Item
                 }
                 else
                 {
-                    display = v.getTypeName() + str + (int)(v.value * 100) + "%";
+                    display = v.getTypeName() + str + (int)Math.Round(v.value * 100) + "%";
                 }
             }
             attributeNames.Add(display);

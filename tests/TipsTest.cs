@@ -13,7 +13,7 @@ public class TipsTest
             "call / main.openView 3", "call pupils/scroll/Viewport/Content/#1 PupilItem.more", "call Info RoleInfo.gaiMing",
             "call Tip Tips.clickInput", "show Tip", "set Tip/input/InputField 新名字", "call Tip Tips.clickInput", "show Tip",
             "call / main.openView 3", "show pupils/scroll", "call Setting Setting.ShowGonglue", "show Tip",
-            "call Tip Tips.showSkill 连射箭", "show Tip", "call Tip Tips.showEquip 玉铲", "show Tip" }).ToArray());
+            "call Tip Tips.showSkill 连射箭", "show Tip", "call Tip Tips.showEquip 便衣", "show Tip" }).ToArray());
 
         var texts = Regex.Matches(o.Substring(0, o.IndexOf("clickYes")), @"\n    des: (.+)").Select(m => m.Groups[1].Value).Distinct();
         Assert.Equal(15, texts.Count());
@@ -24,7 +24,7 @@ public class TipsTest
         Assert.Contains("Text: 新名字", o);
         Assert.Contains("exception: 1、开局可稍微刷个过得去的人物撑撑场面", o);
         Assert.Matches(@"skill\n    title: 连射箭.*\n    des: .+\n    release: 释放时间：\d+", o);
-        Assert.Matches(@"equip\n    title: 玉铲.*\n    des: .+\n(.*\n)*?\s+GameObject(\(Clone\))?: .+", o);
+        Assert.Matches(@"equip\n    title: 便衣.*\n    des: .+\n(.*\n)*?\s+GameObject(\(Clone\))?: 防御 \+5%\n", o);
         Assert.DoesNotContain("Exception", o);
     }
 }
