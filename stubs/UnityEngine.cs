@@ -15,7 +15,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        private string objectName;
+        private string objectName = "";
         internal bool destroyed;
 
         [JsonIgnore]
