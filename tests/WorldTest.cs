@@ -126,6 +126,12 @@ public class WorldTest
         var baby = choose(new[] { 3 });
         Assert.Contains(data.roleIndex[data.gangs[-1].pupils.Single()].name, baby);
         leave();
+
+        // A skill roll that teaches nothing says so.
+        string des;
+        int known;
+        do { choose(new[] { 1 }); known = role.skills.Count; des = click(1); leave(); } while (role.skills.Count > known);
+        Assert.Equal("一无所获", des);
         UnityEngine.Object.DestroyImmediate(root);
     }
 
@@ -192,6 +198,26 @@ public class WorldTest
         Assert.Contains("des: 妖兽巢穴被剿灭，探索巢穴后获得", After(output, "show Tip"));
         Assert.Contains("Text: 马老师", After(output, "show pupils"));
         Assert.Contains("Text: 测试员", After(output, "show pupils"));
+    }
+
+    [Fact]
+    public void DebugFightsClashEvenlyAndFollowUpAttachedSkills()
+    {
+        UnityEngine.Random.InitState(1);
+        var root = NewGameInProcess();
+        var world = root.transform.Find("World").GetComponent<World>();
+        var log = GlobalUiMgr.Instance.battleJs.BattleLog;
+        int won = 0, lost = 0;
+        for (int i = 0; i < 400; i++)
+        {
+            world.testShenshou("九婴,九婴");
+            if (log.text.Contains("<color=green>九婴</color>击败了")) won++;
+            if (log.text.Contains("<color=red>九婴</color>击败了")) lost++;
+        }
+        Assert.InRange(won - lost, -40, 40);
+        world.testFight();
+        Assert.Contains("附加使用了", log.text);
+        UnityEngine.Object.DestroyImmediate(root);
     }
 
     [Fact]
