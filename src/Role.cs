@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
+using Newtonsoft.Json;
 
 /// <summary>
 /// A disciple record. Every derived stat goes through setAttrUp, so equipment, traits, passive
@@ -63,6 +64,7 @@ public class Role
     /// Setting the same value removes and re-adds the id, so it is never duplicated. The new id
     /// must be a key in gangs or the indexer throws.
     /// </summary>
+    [JsonIgnore]
     public int SuoShu
     {
         get
@@ -94,6 +96,7 @@ public class Role
     /// <summary>
     /// Clamps to [-100, 100]. addRelate writes the field directly and applies only the upper bound.
     /// </summary>
+    [JsonIgnore]
     public int Relate
     {
         get

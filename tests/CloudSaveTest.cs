@@ -48,17 +48,8 @@ public class CloudSaveTest
         Assert.Contains(Pupils(shown[1]), shown[4]);
     }
 
-    // Left out: loading sets the property Role.Relate after the field, and its clamp turns the
-    // monster nest's relate -100000000 into -100 (reported, not mended here).
-    static string WithoutRelate(string archive)
-    {
-        var json = Newtonsoft.Json.Linq.JObject.Parse(Utils.AES.Decrypt(archive));
-        foreach (var p in json.Descendants().OfType<Newtonsoft.Json.Linq.JProperty>().Where(p => p.Name.ToLower() == "relate").ToList()) p.Remove();
-        return json.ToString();
-    }
-
     [Fact]
-    public void ArchiveTextRoundTripKeepsTheWholeGame()
+    public void ArchiveTextRoundTripKeepsTheWholeGameAndARefusedOneChangesNothing()
     {
         string before = Environment.GetEnvironmentVariable("GAME_DATA"), data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("GAME_DATA", data);
@@ -75,8 +66,14 @@ public class CloudSaveTest
         string up = GlobalSaveMgr.Instance.getUpString();
         welcome.transform.Find("create/InputField").GetComponent<InputField>().text = "天剑宗";
         welcome.beginGame(1);
+        string nickname = PlayerPrefs.GetString("nickname");
+        PlayerPrefs.SetString("nickname", "别人");
+        string other = Utils.AES.Decrypt(GlobalSaveMgr.Instance.getUpString());
         GlobalSaveMgr.Instance.downString(up);
-        Assert.Equal(WithoutRelate(up), WithoutRelate(GlobalSaveMgr.Instance.getUpString()));
+        Assert.Equal(other, Utils.AES.Decrypt(GlobalSaveMgr.Instance.getUpString()));
+        PlayerPrefs.SetString("nickname", nickname);
+        GlobalSaveMgr.Instance.downString(up);
+        Assert.Equal(Utils.AES.Decrypt(up), Utils.AES.Decrypt(GlobalSaveMgr.Instance.getUpString()));
         UnityEngine.Object.DestroyImmediate(root);
         Environment.SetEnvironmentVariable("GAME_DATA", before);
         Directory.Delete(data, true);
