@@ -261,8 +261,8 @@ public class Gangs
         // Work 9 is the master post, set by renMing and xinRen.
         if (r.work == 9)
         {
-            //掌门卸任
-            int relateTemp = Singleton<GlobalDataMgr>.Instance.commonInt["work8"];
+            //掌门卸任，只有本门有掌门继承人
+            int relateTemp = id == 1 ? Singleton<GlobalDataMgr>.Instance.commonInt["work8"] : 0;
             Role inheritor = null;
             if (relateTemp > 0)
             {//有指定传承人

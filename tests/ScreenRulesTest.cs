@@ -164,7 +164,7 @@ public class ScreenRulesTest
     }
 
     [Fact]
-    public void StepDownNeedsAnHeir()
+    public void SuccessionNeedsAnHeirAndARivalMasterLeavesOursAlone()
     {
         NewGame(7);
         Role master = Pupil(0);
@@ -176,6 +176,13 @@ public class ScreenRulesTest
         Role heir = Recruit();
         U.infoJs.quitRole();
         Assert.Equal(9, heir.work);
+
+        // A rival master's death leaves our heir in place and the rival picks its own.
+        Role next = Recruit(), rival = D.gangs[2].getMasterRole();
+        next.changeWork(8);
+        rival.dead();
+        Assert.Equal(new[] { 8, next.id }, new[] { next.work, D.commonInt["work8"] });
+        Assert.NotEqual(rival.id, D.gangs[2].master);
     }
 
     [Fact]
