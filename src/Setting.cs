@@ -81,7 +81,7 @@ public class Setting : BaseUI
                 // 所有门派设置已灭绝状态
                 roleIn.isDead = true;
                 // 额外支援一波
-                if(roleIn.id > 1 && roleIn.id != Gangs.MONSTER_NEST_ID){
+                if(roleIn.id > 1 && roleIn.id != Gangs.MONSTER_NEST_ID && roleIn.id != 100){
                     roleIn.waiJiao = -100;
                     Singleton<GlobalUiMgr>.Instance.menpaiJs.zhiYuan(roleIn,lv);
                 }

@@ -62,9 +62,9 @@ public class SettingTest
         Assert.Contains("Welcome(Clone)\n    mode", after);
     }
 
-    /// <summary>In mode 4 the dead join 鬼王宗, which guiSha also fights with, not the monster nest.</summary>
+    /// <summary>In mode 4 the dead join 鬼王宗, which guiSha also fights with, not the monster nest; mode 3 after it sends no backup to 鬼王宗.</summary>
     [Fact]
-    public void InGhostModeTheDeadJoinTheGhostSect()
+    public void InGhostModeTheDeadJoinTheGhostSectAndModeThreeStillSendsBackup()
     {
         ScreenRulesTest.NewGame(4);
         UnityEngine.PlayerPrefs.SetInt("gameMode", 2);
@@ -75,5 +75,7 @@ public class SettingTest
         Assert.Equal("鬼王宗", GlobalDataMgr.Instance.gangs[100].name);
         Assert.Contains(dead.id, GlobalDataMgr.Instance.gangs[100].pupils);
         Assert.DoesNotContain(dead.id, GlobalDataMgr.Instance.gangs[Gangs.MONSTER_NEST_ID].pupils);
+        GlobalUiMgr.Instance.settingJs.changeMode(3);
+        Assert.Contains(GlobalUiMgr.Instance.infoContent.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text.Contains("【天降神兵】"));
     }
 }
