@@ -166,7 +166,6 @@ public class GlobalStoreMgr : Singleton<GlobalStoreMgr>
     public void adBackupCallback()
     {
         int grade = Singleton<GlobalDataMgr>.Instance.commonInt["canBackup"];
-        Singleton<GlobalDataMgr>.Instance.commonInt["canBackup"] = 0;
         for (int i = 0; i < 3; i++)
         {
             Role r = new Role();
@@ -176,6 +175,13 @@ public class GlobalStoreMgr : Singleton<GlobalStoreMgr>
             r.learnSkills();
             Singleton<GlobalDataMgr>.Instance.setRoleId(r);
             Singleton<GlobalDataMgr>.Instance.gangs[1].join(r);
+            // 招募已满：没能加入的弟子不留在名册里，余下的也不再派
+            if (r.SuoShu != 1)
+            {
+                Singleton<GlobalDataMgr>.Instance.roleIndex.Remove(r.id);
+                return;
+            }
+            Singleton<GlobalDataMgr>.Instance.commonInt["canBackup"] = 0;
             Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, "上界派来了" + r.getJingJie() + "弟子【" + r.name + "】", false);
         }
     }

@@ -42,7 +42,7 @@ public class ScreenRulesTest
     static void Pick(Role r) => U.pupilsJs.transform.Find("scroll/Viewport/Content").GetChild(D.tempRoleList.IndexOf(r)).GetComponent<PupilItem>().operate();
 
     [Fact]
-    public void RecruitingDrawsABatchPerIntervalAndStopsAtTheCap()
+    public void RecruitingDrawsABatchPerIntervalAndStopsAtTheCapAsTheBackupDoes()
     {
         NewGame(1);
         U.pupilsJs.showNew();
@@ -58,6 +58,13 @@ public class ScreenRulesTest
         Pick(D.newDizi[0]);
         Assert.Equal("已达到招募上限", Alert);
         Assert.Equal(30, D.gangs[1].pupils.Count);
+
+        // A full sect takes no backup from above and keeps it for later.
+        D.commonInt["canBackup"] = 5;
+        int roles = D.roleIndex.Count;
+        U.pupilsJs.tianJieZhiYuan();
+        Assert.Equal(new[] { roles, 5 }, new[] { D.roleIndex.Count, D.commonInt["canBackup"] });
+        Assert.DoesNotContain(U.infoContent.GetComponentsInChildren<Text>(), t => t.text.Contains("上界派来了"));
     }
 
     [Fact]
