@@ -114,10 +114,6 @@ public class GlobalStoreMgr : Singleton<GlobalStoreMgr>
     public void removeItem(string name, int type, int num)
     {
         Dictionary<string, int> list = getItemType(type);
-        if (!list.ContainsKey(name))
-        {
-            return;
-        }
         list[name] -= num;
         if (list[name] <= 0)
         {

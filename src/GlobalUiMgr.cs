@@ -51,12 +51,12 @@ public class GlobalUiMgr : Singleton<GlobalUiMgr>
             mainJs.showMessage(text);
             return;
         }
-        if (showDate && Singleton<GlobalDataMgr>.Instance.commonInt != null)
+        if (showDate)
         {
             int month = Singleton<GlobalDataMgr>.Instance.commonInt["month"];
             text = "[" + (month / 12 + 1) + "年" + (month % 12 + 1) + "月] " + text;
         }
-        if (level > EVENT_UI_NORMAL && level < eventColor.Length)
+        if (level > EVENT_UI_NORMAL)
         {
             text = "<color=#" + ColorUtility.ToHtmlStringRGB(eventColor[level]) + ">" + text + "</color>";
         }

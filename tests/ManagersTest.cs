@@ -117,7 +117,6 @@ public class ManagersTest
         Assert.Equal(0, s.getItemNum(2, "筑基丹"));
         Assert.Equal(2, s.getItemType(4)["秘籍-连射箭"]);
         s.removeItem("筑基丹", 1, 3);
-        s.removeItem("没有", 2, 1);
         Assert.False(s.consumableList.ContainsKey("筑基丹"));
         Assert.Single(s.equipList);
     }

@@ -53,13 +53,9 @@ namespace Script.Battle
         public string isAttachState(BattleSkill skill, UnitQuick orign, UnitQuick target)
         {
             string log = "";
-            if (skill.StateRate == null)
-            {
-                return log;
-            }
             foreach (StateRate stateRate in skill.StateRate)
             {
-                if (stateRate.State == null || UnityEngine.Random.Range(0, 1.0f) >= stateRate.rate)
+                if (UnityEngine.Random.Range(0, 1.0f) >= stateRate.rate)
                 {
                     continue;
                 }
@@ -79,14 +75,14 @@ namespace Script.Battle
         /// </summary>
         public BattleSkill getAttachSkill(UnitQuick orign, UnitQuick target, int attachTime, BattleSkill skill)
         {
-            if (attachTime >= MAX_ATTACH_TIME || skill.attachSkills == null)
+            if (attachTime >= MAX_ATTACH_TIME)
             {
                 return null;
             }
             float rateUp = orign.setAttrUp(331) + target.setAttrUp(332);
             foreach (AttachSkill attach in skill.attachSkills)
             {
-                if (attach.skill != null && UnityEngine.Random.Range(0, 1.0f) < attach.rate + rateUp)
+                if (UnityEngine.Random.Range(0, 1.0f) < attach.rate + rateUp)
                 {
                     return new BattleSkill(attach.skill);
                 }
@@ -147,10 +143,6 @@ namespace Script.Battle
         //技能自身的属性
         public float setSkillAttrUp(int type, float value, BattleSkill skill)
         {
-            if (skill.CurAttribute == null)
-            {
-                return value;
-            }
             foreach (ObjectAttribute attribute in skill.CurAttribute)
             {
                 if (attribute.type == type)
@@ -172,11 +164,7 @@ namespace Script.Battle
         public string addMenpaiFeature(UnitQuick unit)
         {
             GlobalDataMgr data = Singleton<GlobalDataMgr>.Instance;
-            if (!data.gangs.ContainsKey(unit.soul.SuoShu))
-            {
-                return "";
-            }
-            int challengeLv = data.commonInt.ContainsKey("challengeLv") ? data.commonInt["challengeLv"] : 0;
+            int challengeLv = data.commonInt["challengeLv"];
             string stateName = null;
             switch (data.gangs[unit.soul.SuoShu].comeFrom)
             {
