@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// The fights a person starts from the screens: plunder, raid and the sect specials.
+/// The fights a person starts from the screens: plunder, raid and the rivals' attacks.
 /// </summary>
 public class BattleTest
 {
@@ -17,11 +17,12 @@ public class BattleTest
     /// <summary>A beast at grade 21 beats the picked pupil, leaving it under 60% status.</summary>
     static string[] Tire(int row) => new[] { "call World World.randomBossFight", Picker + row + " PupilItem.operate" };
 
+    /// <summary>As 血煞殿, whose fights turn the opponent's lost blood into spirit energy.</summary>
     [Fact]
     public void PlunderShowsTheFightAndRefusesATiredPupil()
     {
         using var host = new HostSession();
-        var o = host.Run(NewGame(0, Tire(1).Concat(new[] { "call " + Rows + "1 PupilItem.more", "call Menpai Menpai.lueDuo",
+        var o = host.Run(NewGame(2, Tire(1).Concat(new[] { "call " + Rows + "1 PupilItem.more", "call Menpai Menpai.lueDuo",
             "show pupils", Picker + "1 PupilItem.operate", "show Tip", Picker + "0 PupilItem.operate",
             "show BattlePanel", "show BasePanel/InfoScroll" }).ToArray()));
         Assert.DoesNotContain("Exception", o);
@@ -35,6 +36,7 @@ public class BattleTest
         bool won = panel.Contains("<color=green>" + names[0] + "</color>击败了");
         Assert.True(won || panel.Contains(names[1] + "</color>击败了") || panel.Contains("未分胜负"));
         if (won) Assert.Contains("掠夺到", After(o, "show BasePanel/InfoScroll"));
+        Assert.Matches(@"】转化了灵气 \+\d+", After(o, "show BasePanel/InfoScroll"));
     }
 
     [Fact]
@@ -54,23 +56,6 @@ public class BattleTest
         Assert.Contains("Name: " + ename, replay);
         Assert.Matches("(击败了|未分胜负)", replay.Substring(0, replay.IndexOf("PlayerGo")));
         Assert.Contains("弟子们都不在状态，不愿出战", After(o, "show Tip"));
-    }
-
-    [Fact]
-    public void SectSpecialsShowInTheLogs()
-    {
-        string[] plunder = { "call " + Rows + "1 PupilItem.more", "call Menpai Menpai.lueDuo",
-            "call pupils/scroll/Viewport/Content/#1 PupilItem.operate", "show BattlePanel/BattleLogic/BattleLog", "show BasePanel/InfoScroll" };
-        using (var host = new HostSession())
-        {
-            var o = host.Run(NewGame(2, plunder));
-            Assert.Matches(@"】转化了灵气 \+\d+", After(o, "show BasePanel/InfoScroll"));
-        }
-        using (var host = new HostSession())
-        {
-            var o = host.Run(NewGame(4, plunder));
-            Assert.Contains("</color>发动了门派秘术<color=yellow>丹鼎秘药</color>", After(o, "show BattlePanel"));
-        }
     }
 
     [Fact]

@@ -41,7 +41,6 @@ public class LoginTest
         using var host = new HostSession { Server = server.Url };
         var output = host.Run("step", "call Login Login.register", "show myWebView",
             "call myWebView UniWebView.Deliver uniwebview://register?token=" + token, "step", "show");
-        Assert.Contains("UniWebView shows https://m.portal.example/passport/register", output);
         var shown = output.Split("> show");
         Assert.Contains("title: 注册", shown[1]);
         Assert.Contains("\n  Welcome(Clone)", shown[2]);

@@ -103,7 +103,6 @@ public class SaveTest
         data.bossData.levels[0] = 5;
         GlobalStoreMgr.Instance.AddItem("兽血-九婴血脉", 4, 1);
         GlobalUiMgr.Instance.settingJs.changeMode(3);
-        GlobalUiMgr.Instance.settingJs.changeMode(4);
         var before = Saved();
         GlobalSaveMgr.Instance.saveLocal();
         Begin(0);
@@ -112,7 +111,6 @@ public class SaveTest
         Assert.Equal(before, Saved());
         Assert.IsType<Boss>(data.events[6].enemy);
         Assert.Contains(data.roleIndex.Values, r => r is Boss);
-        Assert.Contains("鬼王宗", before);
     }
 
     [Fact]

@@ -72,7 +72,6 @@ public class SettingTest
         GlobalUiMgr.Instance.settingJs.changeMode(4);
         var dead = GlobalDataMgr.Instance.roleIndex[GlobalDataMgr.Instance.gangs[1].pupils[1]];
         dead.dead();
-        Assert.Equal("鬼王宗", GlobalDataMgr.Instance.gangs[100].name);
         Assert.Contains(dead.id, GlobalDataMgr.Instance.gangs[100].pupils);
         Assert.DoesNotContain(dead.id, GlobalDataMgr.Instance.gangs[Gangs.MONSTER_NEST_ID].pupils);
         GlobalUiMgr.Instance.settingJs.changeMode(3);

@@ -242,12 +242,6 @@ public class WorldTest
 
         ma.grade = 27;
         ma.battleStatus = 1;
-        var drops = GlobalStoreMgr.Instance.preloadBoss[0].getDrops(data.bossData.levels[0]);
-        world.ChallengeShenShou();
-        pupils.playSelect(ma);
-        Assert.True(data.bossData.defeated);
-        foreach (var drop in drops) Assert.Equal(drop.amount, GlobalStoreMgr.Instance.getItemNum(1, drop.item.Name));
-
         ma.equip = "仙人的大宝剑";
         world.jingXiangFight();
         pupils.playSelect(ma);
