@@ -47,15 +47,11 @@ public static class ES3
         File.WriteAllText(PathOf(file), JsonConvert.SerializeObject(entries));
     }
 
-    public static object Load(string key) { return Load(key, DefaultFile); }
-
     public static object Load(string key, string file)
     {
         if (!Read(file).TryGetValue(key, out var entry)) throw new KeyNotFoundException("Key \"" + key + "\" was not found in file \"" + file + "\"");
         return entry["value"].ToObject(Type.GetType((string)entry["__type"]), serializer);
     }
-
-    public static T Load<T>(string key) { return (T)Load(key, DefaultFile); }
 
     public static T Load<T>(string key, T defaultValue) { return KeyExists(key) ? Read(DefaultFile)[key]["value"].ToObject<T>(serializer) : defaultValue; }
 

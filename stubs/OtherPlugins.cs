@@ -1,7 +1,6 @@
 // Stand-ins for the editor and effect plug-ins the game's scripts name: Odin Inspector's
 // ValueDropdownList (an inspector dropdown source), the HUD-text asset (HUDTextInfo, bl_Guidance,
-// bl_UHTUtils) and the ad SDK's Example component. They draw and show nothing; the HUD text and the
-// ad component record what they were asked.
+// bl_UHTUtils) and the ad SDK's Example component. They draw and show nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,12 +19,10 @@ namespace Sirenix.OdinInspector
     }
 }
 
-public enum bl_Guidance { Up, Down, Left, Right, LeftDown, RightDown }
+public enum bl_Guidance { Up, Left }
 
 public class HUDTextInfo
 {
-    public string Text;
-    public Transform CacheTransform;
     public bl_Guidance Side = bl_Guidance.Up;
     public Color Color = Color.white;
     public int Size = 20;
@@ -37,13 +34,12 @@ public class HUDTextInfo
     public float ExtraFloatSpeed;
     public float FadeSpeed = 1;
     public float AnimationSpeed = 1;
-    public HUDTextInfo(Transform transform, string text) { CacheTransform = transform; Text = text; }
+    public HUDTextInfo(Transform transform, string text) { }
 }
 
 public class bl_HUDText
 {
-    public readonly List<HUDTextInfo> shown = new List<HUDTextInfo>();
-    public void NewText(HUDTextInfo info) { shown.Add(info); }
+    public void NewText(HUDTextInfo info) { }
 }
 
 public static class bl_UHTUtils
@@ -51,9 +47,8 @@ public static class bl_UHTUtils
     public static readonly bl_HUDText GetHUDText = new bl_HUDText();
 }
 
-/// <summary>The ad SDK's rewarded-ad component: it loads no ad here and counts the requests.</summary>
+/// <summary>The ad SDK's rewarded-ad component: it loads no ad here.</summary>
 public class Example : MonoBehaviour
 {
-    public int loadRequests;
-    public void LoadRewardAd() { loadRequests++; }
+    public void LoadRewardAd() { }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the UniWebView package (in-game web page component used by WebManager.cs).
-// It renders nothing: it records the page it was asked to load and whether it was shown, and prints
-// the page when shown; the host delivers the page's answer with
-// Deliver("uniwebview://action?key=value&..."), which raises OnMessageReceived.
+// It renders nothing: it records the page it was asked to load and prints the page when shown; the
+// host delivers the page's answer with Deliver("uniwebview://action?key=value&..."), which raises
+// OnMessageReceived.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,7 +9,6 @@ using UnityEngine;
 public class UniWebView : MonoBehaviour
 {
     public string Url { get; private set; }
-    public bool Shown { get; private set; }
 
     public event Action<UniWebView, UniWebViewMessage> OnMessageReceived;
 
@@ -17,7 +16,6 @@ public class UniWebView : MonoBehaviour
 
     public void Show()
     {
-        Shown = true;
         Debug.Log("UniWebView shows " + Url);
     }
 
@@ -26,23 +24,17 @@ public class UniWebView : MonoBehaviour
 
 public class UniWebViewMessage
 {
-    public string RawMessage { get; }
-    public string Scheme { get; }
-    public string Path { get; }
     public Dictionary<string, string> Args { get; } = new Dictionary<string, string>();
 
     public UniWebViewMessage(string rawMessage)
     {
-        RawMessage = rawMessage;
         string rest = rawMessage;
         int i = rest.IndexOf("://", StringComparison.Ordinal);
         if (i >= 0)
         {
-            Scheme = rest.Substring(0, i);
             rest = rest.Substring(i + 3);
         }
         int q = rest.IndexOf('?');
-        Path = Uri.UnescapeDataString(q >= 0 ? rest.Substring(0, q) : rest);
         if (q < 0) return;
         foreach (var pair in rest.Substring(q + 1).Split('&', StringSplitOptions.RemoveEmptyEntries))
         {

@@ -24,7 +24,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.destroyed; }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Clone(original, parent); }
 
         /// <summary>Destroy is deferred to the end of the step, as in Unity.</summary>
         public static void Destroy(Object obj) { if (obj) Engine.destroyQueue.Add(obj); }
@@ -46,7 +45,6 @@ namespace UnityEngine
         internal bool supplied;
         private bool active = true;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         internal GameObject(string name, bool asset)
         {
@@ -80,12 +78,6 @@ namespace UnityEngine
             Engine.Link(c);
             return c;
         }
-        public T GetComponentInChildren<T>()
-        {
-            foreach (var c in components) if (c is T t) return t;
-            foreach (Transform child in transform) { var r = child.gameObject.GetComponentInChildren<T>(); if (r != null) return r; }
-            return default(T);
-        }
         public T[] GetComponentsInChildren<T>()
         {
             var list = components.OfType<T>().ToList();
@@ -104,7 +96,6 @@ namespace UnityEngine
         public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
     }
 
@@ -132,7 +123,6 @@ namespace UnityEngine
             Engine.Advance(co);
             return co;
         }
-        public void StopAllCoroutines() { Engine.coroutines.RemoveAll(c => c.owner == this); }
         public static void print(object message) { Debug.Log(message); }
     }
 
@@ -142,8 +132,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type); }
     }
 
-    public class YieldInstruction { }
-    public class WaitForSeconds : YieldInstruction
+    public class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
@@ -154,10 +143,9 @@ namespace UnityEngine
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 position;
-        public Vector3 localPosition;
         public Vector3 localScale = new Vector3(1, 1, 1);
 
-        public Transform parent { get { return parentTransform; } set { SetParent(value); } }
+        public Transform parent { get { return parentTransform; } }
         /// <summary>A supplied container is a prefab's row pool, which holds its template row.</summary>
         public int childCount
         {
@@ -209,9 +197,6 @@ namespace UnityEngine
             return go.transform;
         }
 
-        public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-        public void SetAsLastSibling() { if (parentTransform != null) { parentTransform.children.Remove(this); parentTransform.children.Add(this); } }
-        public void SetAsFirstSibling() { if (parentTransform != null) { parentTransform.children.Remove(this); parentTransform.children.Insert(0, this); } }
         public void Translate(Vector3 v) { position = position + v; }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
@@ -221,8 +206,6 @@ namespace UnityEngine
     {
         public Vector2 offsetMin;
         public Vector2 offsetMax;
-        public Vector2 sizeDelta;
-        public Vector2 anchoredPosition;
     }
 
     /// <summary>The player loop and the scene that the host drives.</summary>
@@ -247,7 +230,6 @@ namespace UnityEngine
             foreach (var b in behaviours) if (!b.destroyed && b.gameObject.activeInHierarchy) Call(b, "FixedUpdate");
             foreach (var b in behaviours) if (!b.destroyed && b.gameObject.activeInHierarchy) Call(b, "Update");
             Time.time += Time.deltaTime;
-            Time.frameCount++;
             BestHTTP.HTTPManager.OnUpdate();
             foreach (var co in coroutines.ToList())
             {
@@ -375,8 +357,8 @@ namespace UnityEngine
             map[src] = go;
             var st = (RectTransform)src.transform;
             var dt = (RectTransform)go.transform;
-            dt.position = st.position; dt.localPosition = st.localPosition; dt.localScale = st.localScale;
-            dt.offsetMin = st.offsetMin; dt.offsetMax = st.offsetMax; dt.sizeDelta = st.sizeDelta; dt.anchoredPosition = st.anchoredPosition;
+            dt.position = st.position; dt.localScale = st.localScale;
+            dt.offsetMin = st.offsetMin; dt.offsetMax = st.offsetMax;
             map[st] = dt;
             foreach (var c in src.components.Skip(1))
             {
@@ -426,16 +408,12 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime = 0.02f;
-        public static float fixedDeltaTime = 0.02f;
         public static float time;
-        public static int frameCount;
-        public static float timeScale = 1;
     }
 
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void LogException(Exception e) { Console.WriteLine("Exception: " + e); }
     }
@@ -448,10 +426,9 @@ namespace UnityEngine
         public static int Range(int a, int b) { return b <= a ? a : random.Next(a, b); }
         /// <summary>Both ends included.</summary>
         public static float Range(float a, float b) { return a + (float)random.NextDouble() * (b - a); }
-        public static float value { get { return (float)random.NextDouble(); } }
     }
 
-    public enum RuntimePlatform { WindowsPlayer, LinuxPlayer, Android, IPhonePlayer }
+    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer }
 
     public static class Application
     {
@@ -467,7 +444,6 @@ namespace UnityEngine
             }
         }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
-        public static void Quit() { Engine.Broadcast("OnApplicationQuit"); }
     }
 
     /// <summary>Kept in a JSON file in the save folder, written on every change.</summary>
@@ -492,14 +468,9 @@ namespace UnityEngine
         private static void Set(string key, object value) { Values[key] = value; Save(); }
         public static void Save() { File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"), JsonConvert.SerializeObject(Values)); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) ? Convert.ToInt32(v) : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0) { return Values.TryGetValue(key, out var v) ? Convert.ToSingle(v) : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) ? Convert.ToString(v) : defaultValue; }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     /// <summary>
@@ -532,14 +503,6 @@ namespace UnityEngine
 
         /// <summary>The Resources path a loaded asset came from (null for any other object).</summary>
         internal static string PathOf(Object asset) { return cache.FirstOrDefault(e => ReferenceEquals(e.Value, asset)).Key; }
-
-        public static T[] LoadAll<T>(string folder) where T : Object
-        {
-            var dir = Path.Combine(Root, folder);
-            if (!Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir, "*.json", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
-                .Select(f => Load<T>(Path.GetRelativePath(Root, f).Replace('\\', '/')[..^5])).Where(a => a != null).ToArray();
-        }
 
         private static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings
         {
@@ -578,7 +541,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 zero { get { return new Vector2(0, 0); } }
         public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
@@ -586,10 +548,7 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) : this(x, y, 0) { }
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
-        public static Vector3 one { get { return new Vector3(1, 1, 1); } }
-        public static Vector3 up { get { return new Vector3(0, 1, 0); } }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
@@ -603,14 +562,11 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white { get { return new Color(1, 1, 1); } }
-        public static Color black { get { return new Color(0, 0, 0); } }
         public static Color red { get { return new Color(1, 0, 0); } }
         public static Color green { get { return new Color(0, 1, 0); } }
-        public static Color blue { get { return new Color(0, 0, 1); } }
         public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
         public static Color cyan { get { return new Color(0, 1, 1); } }
         public static Color magenta { get { return new Color(1, 0, 1); } }
-        public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
     }
 
     public static class ColorUtility
@@ -624,53 +580,36 @@ namespace UnityEngine
     public static class Screen
     {
         public static int width = 1280;
-        public static int height = 720;
     }
 
     public class Texture : Object { }
-    public class Texture2D : Texture { }
-    public class Sprite : Object { }
     public class AnimationClip : Object { }
     public class RuntimeAnimatorController : Object { }
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
-        private readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
         public AnimatorOverrideController() { }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public AnimationClip this[string name] { get { clips.TryGetValue(name, out var c); return c; } set { clips[name] = value; } }
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { }
+        public AnimationClip this[string name] { set { } }
     }
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        public void Play(string stateName) { }
         public void Play(string stateName, int layer, float normalizedTime) { }
-        public void SetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
     }
     public class Collider : Component { }
     public class Camera : Behaviour
     {
         private static Camera mainCamera;
         public static Camera main { get { return mainCamera ?? (mainCamera = new GameObject("Main Camera").AddComponent<Camera>()); } }
-        public Ray ScreenPointToRay(Vector3 position) { return new Ray(); }
     }
-    public struct Ray { }
     public struct RaycastHit
     {
         public Collider collider { get { return null; } }
-        public Transform transform { get { return null; } }
     }
     public static class Physics
     {
         /// <summary>No colliders exist here.</summary>
-        public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance) { return new RaycastHit[0]; }
-    }
-    public static class Input
-    {
-        public static Vector3 mousePosition;
-        public static bool GetMouseButtonDown(int button) { return false; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -678,11 +617,9 @@ namespace UnityEngine
     {
         public string fileName;
         public string menuName;
-        public int order;
     }
     public class TextAreaAttribute : Attribute
     {
-        public TextAreaAttribute() { }
         public TextAreaAttribute(int minLines, int maxLines) { }
     }
     public class RangeAttribute : Attribute
@@ -690,12 +627,4 @@ namespace UnityEngine
         public RangeAttribute(float min, float max) { }
     }
     public class ExecuteInEditMode : Attribute { }
-    public class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
-    }
-    public class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip) { }
-    }
 }
