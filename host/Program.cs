@@ -138,8 +138,8 @@ public static class Program
         var go = target.gameObject;
         var dropdown = go.GetComponentsInChildren<Dropdown>().FirstOrDefault(d => d.gameObject == go);
         var toggle = go.GetComponentsInChildren<Toggle>().FirstOrDefault(d => d.gameObject == go);
-        if (dropdown != null) { dropdown.value = int.Parse(value); dropdown.onValueChanged.Invoke(dropdown.value); }
-        else if (toggle != null) { toggle.isOn = bool.Parse(value); toggle.onValueChanged.Invoke(toggle.isOn); }
+        if (dropdown != null) dropdown.value = int.Parse(value);
+        else if (toggle != null) toggle.isOn = bool.Parse(value);
         else go.GetComponent<InputField>().text = value;
     }
 

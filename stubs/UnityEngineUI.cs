@@ -2,18 +2,8 @@
 // nothing is drawn.
 using System;
 
-namespace UnityEngine.Events
-{
-    public class UnityEvent<T>
-    {
-        public void Invoke(T value) { }
-    }
-}
-
 namespace UnityEngine.UI
 {
-    using UnityEngine.Events;
-
     public class Graphic : Behaviour
     {
         public Color color = Color.white;
@@ -43,12 +33,10 @@ namespace UnityEngine.UI
     public class Toggle : Selectable
     {
         public bool isOn;
-        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
     }
     public class Dropdown : Selectable
     {
         public int value;
-        public UnityEvent<int> onValueChanged = new UnityEvent<int>();
     }
     public class ScrollRect : Behaviour
     {
