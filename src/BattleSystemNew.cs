@@ -288,9 +288,10 @@ public class BattleSystemNew : MonoBehaviour {
         damage = "(" + "(" + string.Join(",", stringArr) + ")" + " => " + damage + ")" + "(" + string.Join(",", valueArr) + ")";
         double d = evaluator.Evaluate<double>(damage);
         // Defence then scales the raw value: raw 20 against def 5 gives (400 - 20) / 25 = 15.2,
-        // cut to 15. Raw values between 0 and 1 come out negative and are raised to 0.
+        // cut to 15. Raw values between 0 and 1 come out negative and are raised to 0, as is the
+        // 0 / 0 of a raw 0 against def 0.
         d = (d * d - d) / (targetUnit.def + d);
-        if (d < 0)
+        if (d < 0 || double.IsNaN(d))
         {
             d = 0;
         }

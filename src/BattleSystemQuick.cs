@@ -135,8 +135,8 @@ public class BattleSystemQuick : MonoBehaviour
             BattleLog.text = "";
         }
         // There is a hard cap of 2000 actions. Every recursive call counts, so counters and combos
-        // shorten the limit; reaching it ends the battle as a draw.
-        if(round > 1999)
+        // shorten the limit; reaching it ends the battle as a draw, unless it has already ended.
+        if(round > 1999 && !isEnd)
         {
             //直接结束战斗,但是没有分胜负的图片可做，所以先不弹出了
             processEnd(orignUnit, targetUnit,true);
@@ -259,7 +259,7 @@ public class BattleSystemQuick : MonoBehaviour
                     {
                         // Reflected damage is capped at currentHP - 1, so a reflect never kills.
                         // If the attacker is at 1 HP this gives 0.
-                        if (orignUnit.currentHP < reboundHarm)
+                        if (orignUnit.currentHP <= reboundHarm)
                         {
                             reboundHarm = orignUnit.currentHP - 1;
                         }
@@ -927,13 +927,13 @@ public class BattleSystemQuick : MonoBehaviour
                     //同归于尽，伤害叠加，可以致死
                     var boomBomb = (int)((playerAtk + enemyAtk) * 1.5);
                     BattleLog.text += "产生了大爆炸，";
-                    if (boomBomb > playerUnit.currentHP && boomBomb > enemyUnit.currentHP)
+                    if (boomBomb >= playerUnit.currentHP && boomBomb >= enemyUnit.currentHP)
                     {
                         BattleLog.text += "双方受到了<color=red><size=40>致命伤害</size></color>\n";
                         playerUnit.currentHP = 1;
                         enemyUnit.currentHP = 1;
                     }
-                    else if (boomBomb > playerUnit.currentHP && boomBomb < enemyUnit.currentHP)
+                    else if (boomBomb >= playerUnit.currentHP && boomBomb < enemyUnit.currentHP)
                     {
                         //playerUnit死亡
                         playerUnit.TakeDamage(boomBomb);
@@ -942,7 +942,7 @@ public class BattleSystemQuick : MonoBehaviour
                         isEnd = true;
                         processEnd(enemyUnit, playerUnit);
                     }
-                    else if (boomBomb < playerUnit.currentHP && boomBomb > enemyUnit.currentHP)
+                    else if (boomBomb < playerUnit.currentHP && boomBomb >= enemyUnit.currentHP)
                     {
                         //enemyUnit死亡
                         playerUnit.TakeDamage(boomBomb);
@@ -1136,7 +1136,7 @@ public class BattleSystemQuick : MonoBehaviour
             damage *= (orignUnit.setAttrUp(305, 1f) / targetUnit.setAttrUp(305, 1f) * orignUnit.setAttrUp(328));
         }
 
-        if (damage < 0)
+        if (damage < 0 || double.IsNaN(damage))
         {
             damage = 0;
         }
