@@ -82,7 +82,8 @@ public class Gangs
                 factor += 0.50;
             }
             //检查掌门是否有交际花特性
-            if (Singleton<GlobalDataMgr>.Instance.roleIndex[Singleton<GlobalDataMgr>.Instance.gangs[1].master].teXing.Contains("交际花"))
+            Role zhangMen = Singleton<GlobalDataMgr>.Instance.gangs[1].getMasterRole();
+            if (zhangMen != null && zhangMen.teXing.Contains("交际花"))
             {
                 factor += 0.30;
             }

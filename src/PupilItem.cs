@@ -13,11 +13,11 @@ public class PupilItem : MonoBehaviour
 
     public void showMgr(Dictionary<string, string> data)
     {
-        // A null config becomes an empty dictionary, but baseShow still reads the renMing, zizhi
-        // and equip keys and throws if they are missing.
+        // A null config becomes one with empty renMing, zizhi and equip columns, the keys baseShow
+        // reads.
         if (data == null)
         {
-            setData = new Dictionary<string, string>();
+            setData = new Dictionary<string, string> { { "renMing", "" }, { "zizhi", "" }, { "equip", "" } };
         } else
         {
             setData = data;

@@ -81,6 +81,11 @@ public class ScreenRulesTest
             var shown = D.tempRoleList.Select(keys[v]).ToList();
             Assert.Equal(shown.OrderBy(k => k), shown);
         }
+
+        // A row given no column settings still shows its role.
+        var row = U.pupilsJs.transform.Find("scroll/Viewport/Content").GetChild(0).GetComponent<PupilItem>();
+        row.showMgr(null);
+        Assert.Equal(row.role.name, row.transform.Find("name/Text").GetComponent<Text>().text);
     }
 
     [Fact]
@@ -306,5 +311,15 @@ public class ScreenRulesTest
         Pick(master);
         U.lianYinJs.select(6);
         Assert.DoesNotContain(master, D.tempRoleList);
+
+        // Our master died with no one to follow: a gift still lands, and the next pupil leads.
+        Role old = D.roleIndex[D.gangs[1].master];
+        foreach (int id in D.gangs[1].pupils.ToList()) if (id != old.id) D.gangs[1].quit(D.roleIndex[id]);
+        old.dead();
+        Role next = Recruit();
+        D.commonInt["lingShi"] = 2 * U.menpaiJs.getWaiJiaoNeed();
+        U.menpaiJs.zhengYu();
+        Assert.Equal(next.id, D.gangs[1].master);
+        Assert.Equal(next.teXing.Contains("交际花") ? 13 : 10, D.gangs[2].waiJiao);
     }
 }
