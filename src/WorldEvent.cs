@@ -57,8 +57,7 @@ public class WorldEvent : MonoBehaviour
         var cannotLeave = false;
         if(finish){
             
-            // The panel has only Button1 to Button4; more branches plus the leave button than that
-            // leaves Find returning null.
+            // The panel has only Button1 to Button4.
             foreach(EventBranch branch in eventInfo.EventBranchs){
                 var btnObj = panel.Find("Button"+idx);
                 btnObj.gameObject.SetActive(true);
@@ -73,8 +72,8 @@ public class WorldEvent : MonoBehaviour
             }
         }
         // Also reached when finish is false, so an unfinished event that allows leaving shows only
-        // "离开".
-        if(!cannotLeave && eventInfo.canLeave){
+        // "离开". Four branches leave no button for it.
+        if(!cannotLeave && eventInfo.canLeave && idx <= 4){
             var btnObj = panel.Find("Button"+idx);
             btnObj.gameObject.SetActive(true);
             btnObj.GetComponent<EventBtnJs>().setEvent(5001, eventInfo);

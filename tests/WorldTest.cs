@@ -132,6 +132,12 @@ public class WorldTest
         int known;
         do { choose(new[] { 1 }); known = role.skills.Count; des = click(1); leave(); } while (role.skills.Count > known);
         Assert.Equal("一无所获", des);
+
+        // An open event is not drawn again.
+        dialog.testAdd();
+        var open = data.events[6];
+        dialog.testAdd();
+        Assert.Same(open, data.events[6]);
         UnityEngine.Object.DestroyImmediate(root);
     }
 

@@ -34,10 +34,15 @@ namespace Script.Scene
                     }
                     
                 }
+                // Only initial events that are not already active are drawn; with none left, no
+                // event is added.
+                if (globalEvents.Count == 0)
+                {
+                    return;
+                }
                 int torand = UnityEngine.Random.Range(0, globalEvents.Count);
 
-                // preloadEvent must contain key 6, or the indexer throws KeyNotFoundException.
-                EventEntity test = new EventEntity(tmpPreLoadEvent[6]);
+                EventEntity test = new EventEntity(globalEvents[torand]);
                 test.Role = ord;
                 test.leftTime = test.duration;
                 // A duration of 0 would expire at once, so it falls back to 60.
@@ -45,7 +50,6 @@ namespace Script.Scene
                 {
                     test.leftTime = 60;
                 }
-                // Dictionary.Add throws if an event with this id is already active.
                 tmpEvents.Add(test.id, test);
             }
             public void loadEvent()
