@@ -1278,7 +1278,7 @@ public class Role
         int txCount = txs.Count;
         foreach (string tx in teXing)
         {
-            if (!txs.Contains(tx))
+            if (txCount < 3 && !txs.Contains(tx))
             {
                 txs.Add(tx);
                 txCount++;
@@ -1300,7 +1300,7 @@ public class Role
         int skCount = skills.Count;
         foreach (string sk in skills)
         {
-            if (!sks.Contains(sk))
+            if (skCount2 < skCount && !sks.Contains(sk))
             {
                 sks.Add(sk);
                 skCount2++;

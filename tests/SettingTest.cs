@@ -62,6 +62,19 @@ public class SettingTest
         Assert.Contains("Welcome(Clone)\n    mode", after);
     }
 
+    /// <summary>A mode-3 backup hero's given traits and skills come first; its own fill in up to three traits and its old skill count.</summary>
+    [Fact]
+    public void BackupHeroTypesKeepThreeTraitsAndTheOldSkillCount()
+    {
+        var hero = new Role { teXing = new List<string> { "孤僻", "圆滑", "交际花" }, skills = new List<string> { "攻击", "破军掌", "寒冰掌" } };
+        hero.setTexing(new List<string> { "诅咒之体", "咒怨", "狂暴" });
+        Assert.Equal(new[] { "诅咒之体", "咒怨", "狂暴" }, hero.teXing);
+        hero.setSkill(new List<string> { "万剑诀", "火眼金睛" });
+        Assert.Equal(new[] { "万剑诀", "火眼金睛", "攻击" }, hero.skills);
+        hero.setSkill(new List<string> { "凛风诀", "刺甲术", "炎爆术" });
+        Assert.Equal(new[] { "凛风诀", "刺甲术", "炎爆术" }, hero.skills);
+    }
+
     /// <summary>In mode 4 the dead join 鬼王宗, which guiSha also fights with, not the monster nest; mode 3 after it sends no backup to 鬼王宗.</summary>
     [Fact]
     public void InGhostModeTheDeadJoinTheGhostSectAndModeThreeStillSendsBackup()
