@@ -92,7 +92,7 @@ public class GlobalSaveMgr : Singleton<GlobalSaveMgr>
         Singleton<GlobalUiMgr>.Instance.tipJs.showAlert("保存成功");
     }
     //存档读取
-    private void loadStruct(SaveStruct save, bool old = false)
+    private bool loadStruct(SaveStruct save, bool old = false)
     {
         // The older format carries no user id or game mode, so both checks are skipped for it.
         if(!old)
@@ -101,7 +101,7 @@ public class GlobalSaveMgr : Singleton<GlobalSaveMgr>
 		    {
 			    Singleton<GlobalUiMgr>.Instance.tipJs.showAlert("账号与存档不匹配");
                 Singleton<GlobalUiMgr>.Instance.welcomeJs.showMenu(false);
-			    return;
+			    return false;
 		    }
             PlayerPrefs.SetInt("gameMode",save.gameMode);
 		}
@@ -138,6 +138,7 @@ public class GlobalSaveMgr : Singleton<GlobalSaveMgr>
         Singleton<GlobalUiMgr>.Instance.changeTimeStatus(1);
 
 		 Singleton<GlobalUiMgr>.Instance.welcomeJs.gameObject.SetActive(false);
+        return true;
     }
 
     //加载进度
@@ -148,7 +149,7 @@ public class GlobalSaveMgr : Singleton<GlobalSaveMgr>
         // file is used.
         if (PlayerPrefs.GetInt("loadOld", 0) == 0 && File.Exists(savePath))
         {
-            string result = File.OpenText(savePath).ReadToEnd();
+            string result = File.ReadAllText(savePath);
             // An empty legacy file counts as no save.
             if (result == "")
                 return false;
@@ -172,7 +173,8 @@ public class GlobalSaveMgr : Singleton<GlobalSaveMgr>
         if (!ES3.KeyExists("myData", "localSave.es3"))
             return false;
         SaveStruct saveV2 = (SaveStruct)ES3.Load("myData", "localSave.es3");
-        loadStruct(saveV2, false);
+        if (!loadStruct(saveV2, false))
+            return false;
         
         string eventInfo = "读取存档完成";
         Singleton<GlobalUiMgr>.Instance.showEvent(1, eventInfo, false);

@@ -370,6 +370,7 @@ public class RoleInfo : BaseUI {
 				} else {
 					obj.gameObject.SetActive (true);
 					obj.Find ("Text").GetComponent<Text> ().text = "仙逝";
+					obj.GetComponent<RelateItem> ().role = null;
 				}
 			}
 		}

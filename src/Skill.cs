@@ -75,8 +75,8 @@ public class ObjectAttribute
 
     /// <summary>
     /// The table is rebuilt on every call. Codes run in bands: 1-6 element bonus, 51-56 resistance,
-    /// 101-107 combat, 201-208 character, 301 up special effects. Unknown codes, including 323-333
-    /// offered in TypeTree, are logged and return an empty string.
+    /// 101-107 combat, 201-208 character, 301 up special effects. Unknown codes are logged and return
+    /// an empty string.
     /// </summary>
     public string getTypeName()
     {
@@ -129,6 +129,17 @@ public class ObjectAttribute
         typeName.Add(320,"重置冷却");
         typeName.Add(321,"麻痹");
         typeName.Add(322,"瞬发");
+        typeName.Add(323,"技能反击");
+        typeName.Add(324,"先攻");
+        typeName.Add(325,"死亡诅咒抵抗");
+        typeName.Add(326,"持续伤害加成");
+        typeName.Add(327,"格挡");
+        typeName.Add(328,"以静制动");
+        typeName.Add(329,"渴血");
+        typeName.Add(330,"闪避回复");
+        typeName.Add(331,"技能附加率");
+        typeName.Add(332,"技能被附加率");
+        typeName.Add(333,"五行加护");
         if(typeName.ContainsKey(type))
         {
             return typeName[type];    
