@@ -558,12 +558,12 @@ public class BattleSystemQuick : MonoBehaviour
             {
                 origSoul.skills.Add(skillKey);
                 //如果是玩家胜利，游戏内提示
-                if (origSoul.SuoShu == 1)
+                if (origSoul.SuoShu == Gangs.OUR_GANG_ID)
                 {
                     RoleSkill skillFeature = Singleton<GlobalStoreMgr>.Instance.preloadSkill[skillKey];
                     string skillStr = Singleton<GlobalDataMgr>.Instance.renderString(skillKey, skillFeature.ItemRarity);
                     string eventToast = "【" + origSoul.name + "】偷取了功法 " + skillStr;
-                    Singleton<GlobalUiMgr>.Instance.showEvent(0, eventToast, false);
+                    Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, eventToast, false);
                 }
             }
         }
@@ -581,10 +581,10 @@ public class BattleSystemQuick : MonoBehaviour
         // gives 450.
         int convLinqi = lostMaxhp / 2;
         xi.soul.lingqi += convLinqi;
-        if (xi.soul.SuoShu == 1)
+        if (xi.soul.SuoShu == Gangs.OUR_GANG_ID)
         {
             string convertLog = "【" + xi.soul.name + "】转化了灵气 +" + convLinqi;
-            Singleton<GlobalUiMgr>.Instance.showEvent(0, convertLog, false);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, convertLog, false);
         }
     }
 
