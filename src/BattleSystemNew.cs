@@ -183,8 +183,7 @@ public class BattleSystemNew : MonoBehaviour {
 
     private void popDamage(Transform t,int damage)
     {
-        string damageT = "-" + damage;
-        HUDTextInfo data = new HUDTextInfo(t,damageT);
+        HUDTextInfo data = new HUDTextInfo(t,"-" + damage);
         data.Color = Color.red;
         data.Size = 42;
         data.Speed = 1f;
@@ -263,38 +262,38 @@ public class BattleSystemNew : MonoBehaviour {
     int getDamage(Unit orignUnit,Unit targetUnit,BattleSkill curSkill)
     {
         ExpressionEvaluator evaluator = new ExpressionEvaluator();
-        string damage = curSkill.damageExpression;
+        string expression = curSkill.damageExpression;
         
         List<string> stringArr = new List<string>();
         List<string> valueArr = new List<string>();
         // Contains matches inside longer names too, so an expression holding "atk10" also binds
         // atk1.
-        if (damage.Contains("atk1"))
+        if (expression.Contains("atk1"))
         {
             stringArr.Add("atk1");
             valueArr.Add("(double)" + orignUnit.atk);
         }
-        if (damage.Contains("mtk1"))
+        if (expression.Contains("mtk1"))
         {
             stringArr.Add("mtk1");
             valueArr.Add("(double)" + orignUnit.mtk);
         }
-        if (damage.Contains("def2"))
+        if (expression.Contains("def2"))
         {
             stringArr.Add("def2");
             valueArr.Add("(double)" + targetUnit.def);
         }
         // For "atk1*2" with atk 10 this gives "((atk1) => atk1*2)((double)10)".
-        damage = "(" + "(" + string.Join(",", stringArr) + ")" + " => " + damage + ")" + "(" + string.Join(",", valueArr) + ")";
-        double d = evaluator.Evaluate<double>(damage);
+        expression = "(" + "(" + string.Join(",", stringArr) + ")" + " => " + expression + ")" + "(" + string.Join(",", valueArr) + ")";
+        double damage = evaluator.Evaluate<double>(expression);
         // Defence then scales the raw value: raw 20 against def 5 gives (400 - 20) / 25 = 15.2,
         // cut to 15. Raw values between 0 and 1 come out negative and are raised to 0, as is the
         // 0 / 0 of a raw 0 against def 0.
-        d = (d * d - d) / (targetUnit.def + d);
-        if (d < 0 || double.IsNaN(d))
+        damage = (damage * damage - damage) / (targetUnit.def + damage);
+        if (damage < 0 || double.IsNaN(damage))
         {
-            d = 0;
+            damage = 0;
         }
-        return (int)d;
+        return (int)damage;
     }
 }

@@ -237,7 +237,7 @@ public class BattleSystemQuick : MonoBehaviour
                 {
                     // The missing-HP ratio is added to the lifesteal rate; at 25% HP lost this
                     // adds 0.25.
-                    haemochromiaPer += (float)(orignUnit.maxHP - orignUnit.currentHP) / (float)orignUnit.maxHP;
+                    haemochromiaPer += (float)(orignUnit.maxHP - orignUnit.currentHP) / orignUnit.maxHP;
                 }
                 // A self-destruct never heals its user.
                 if (haemochromiaPer > 0 && curSkill != selfBoom)
@@ -267,10 +267,10 @@ public class BattleSystemQuick : MonoBehaviour
                         reboundHarmStr = ",受到<color=red>" + reboundHarm + "</color>反弹伤害";
                     }
                 }
-                float IsRebound = targetUnit.setAttrUp(312);
-                if (IsRebound > 0)
+                float hitbackPer = targetUnit.setAttrUp(312);
+                if (hitbackPer > 0)
                 {
-                    if (UnityEngine.Random.Range(0.0f, 1.0f) < IsRebound)
+                    if (UnityEngine.Random.Range(0.0f, 1.0f) < hitbackPer)
                     {
                         attackAddToSelfSkill = hitback;
                     }
@@ -469,8 +469,8 @@ public class BattleSystemQuick : MonoBehaviour
             convertLingQi(enemyUnit, playerUnit);
         }
         //设置战斗状态代表战斗中遗留的战斗实力
-        player.battleStatus = (float)(playerUnit.currentHP + playerUnit.setAttrUp(303) * playerUnit.maxHP) / player.getHP();
-        enemy.battleStatus = (float)(enemyUnit.currentHP + enemyUnit.setAttrUp(303) * enemyUnit.maxHP) / enemy.getHP();
+        player.battleStatus = (playerUnit.currentHP + playerUnit.setAttrUp(303) * playerUnit.maxHP) / player.getHP();
+        enemy.battleStatus = (enemyUnit.currentHP + enemyUnit.setAttrUp(303) * enemyUnit.maxHP) / enemy.getHP();
         if (player.battleStatus > 1f)
         {
             player.battleStatus = 1f;
@@ -750,14 +750,14 @@ public class BattleSystemQuick : MonoBehaviour
             return l.Cooldown.CompareTo(r.Cooldown);
         });
         //判断先后手
-        var orignSpeed = (int)playerUnit.setAttrUp(324);
-        var targetSpeed = (int)enemyUnit.setAttrUp(324);
+        var playerSpeed = (int)playerUnit.setAttrUp(324);
+        var enemySpeed = (int)enemyUnit.setAttrUp(324);
         var playStart = new BattleSkill(Resources.Load<RoleSkill>("Scriptable/Role/Skill/攻击"));
         var enemyStart = new BattleSkill(Resources.Load<RoleSkill>("Scriptable/Role/Skill/攻击"));
         // Turn order: a higher speed opens with a skill chosen by level at release time 1. Equal
         // speed goes to the higher level. On a tie, a roll decides, and in about 20% of rolls
         // nobody gets an opening move.
-        if (orignSpeed == targetSpeed)
+        if (playerSpeed == enemySpeed)
         {
             //速度一样先看品阶
             if (playerUnit.unitLevel > enemyUnit.unitLevel)
@@ -790,16 +790,16 @@ public class BattleSystemQuick : MonoBehaviour
                 }
             }
         }
-        else if (orignSpeed > targetSpeed)
+        else if (playerSpeed > enemySpeed)
         {
-            _curPlaySkill = GetSkill(_battleLogic.getRandomSkillByLevel(orignSpeed, _playerSkillList), 1);
+            _curPlaySkill = GetSkill(_battleLogic.getRandomSkillByLevel(playerSpeed, _playerSkillList), 1);
             _curEnemySkill = GetSkill(enemyStart, 3);
             BattleLog.text += "<color=#33a3dc>" + playerUnit.unitName + "</color>触发了<color=yellow>先攻</color>\n";
         }
         else
         {
             _curPlaySkill = GetSkill(playStart, 3);
-            _curEnemySkill = GetSkill(_battleLogic.getRandomSkillByLevel(targetSpeed, _enemySkillList), 1);
+            _curEnemySkill = GetSkill(_battleLogic.getRandomSkillByLevel(enemySpeed, _enemySkillList), 1);
             BattleLog.text += "<color=red>" + enemyUnit.unitName + "</color>触发了<color=yellow>先攻</color>\n";
         }
     }
@@ -816,27 +816,27 @@ public class BattleSystemQuick : MonoBehaviour
         go.transform.Find("attr").Find("cri").GetComponent<Text>().text = "暴击：" + (role.cri * 100).ToString("0.0") + "%";
         go.transform.Find("attr").Find("eva").GetComponent<Text>().text = "闪避：" + (role.eva * 100).ToString("0.0") + "%";
         go.transform.Find("linggen").GetComponent<Text>().text = "灵根：" + string.Join(",", role.lingGen.ToArray());
-        List<string> _s = new List<string>();
-        string _str = "";
-        foreach (RoleSkill _skill in role.skills)
+        List<string> names = new List<string>();
+        string nameStr = "";
+        foreach (RoleSkill skill in role.skills)
         {
-            _str = Singleton<GlobalDataMgr>.Instance.renderString(_skill.Name,_skill.ItemRarity);
-            _s.Add(_str);
+            nameStr = Singleton<GlobalDataMgr>.Instance.renderString(skill.Name,skill.ItemRarity);
+            names.Add(nameStr);
         }
-        go.transform.Find("skill").GetComponent<Text>().text = "功法：" + string.Join(",", _s.ToArray());
-        _s = new List<string>();
+        go.transform.Find("skill").GetComponent<Text>().text = "功法：" + string.Join(",", names.ToArray());
+        names = new List<string>();
         foreach (string featureKey in role.texing)
         {
             FeatureBase feature = Singleton<GlobalStoreMgr>.Instance.preloadFeature[featureKey];
-            _str = Singleton<GlobalDataMgr>.Instance.renderString(feature.Name,feature.ItemRarity);
-            _s.Add(_str);
+            nameStr = Singleton<GlobalDataMgr>.Instance.renderString(feature.Name,feature.ItemRarity);
+            names.Add(nameStr);
         }
-        go.transform.Find("texing").GetComponent<Text>().text = "特性：" + string.Join(",", _s.ToArray());
+        go.transform.Find("texing").GetComponent<Text>().text = "特性：" + string.Join(",", names.ToArray());
         if (!string.IsNullOrEmpty(role.equip))
         {
             Item equip = Singleton<GlobalStoreMgr>.Instance.preloadDic[role.equip];
-            _str = Singleton<GlobalDataMgr>.Instance.renderString(equip.Name,equip.ItemRarity);
-            go.transform.Find("equip").GetComponent<Text>().text = "装备：" + _str;
+            nameStr = Singleton<GlobalDataMgr>.Instance.renderString(equip.Name,equip.ItemRarity);
+            go.transform.Find("equip").GetComponent<Text>().text = "装备：" + nameStr;
         }
         else
         {
@@ -991,12 +991,12 @@ public class BattleSystemQuick : MonoBehaviour
 
     private void updateCooldown(float spandTime)
     {
-        foreach (BattleSkill playKill in _playerSkillList)
+        foreach (BattleSkill playSkill in _playerSkillList)
         {
-            playKill.CurCooldown -= spandTime;
-            if (playKill.CurCooldown < 0)
+            playSkill.CurCooldown -= spandTime;
+            if (playSkill.CurCooldown < 0)
             {
-                playKill.CurCooldown = 0;
+                playSkill.CurCooldown = 0;
             }
         }
         foreach (BattleSkill enemySkill in _enemySkillList)

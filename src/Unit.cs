@@ -31,7 +31,7 @@ public class Unit : MonoBehaviour
         unitName = role.name;
         unitLevel = role.grade;
         // Combat starts at full health: currentHP is reset to the freshly computed maximum.
-        maxHP = role.getHP(); ;
+        maxHP = role.getHP();
         currentHP = maxHP;
         atk = role.GetAtk();
         def = role.GetDef();
@@ -75,7 +75,7 @@ public class Unit : MonoBehaviour
     public void setHP(int hp)
     {
         // Fill is hp/maxHP in 0..1; maxHP of zero gives a non-finite fill.
-        Hp.fillAmount = ((float)hp)/((float)maxHP);
+        Hp.fillAmount = ((float)hp)/maxHP;
     }
 
     //设置技能属性

@@ -131,18 +131,18 @@ public class UnitQuick
     //设置血量
     public void setHP(int hp)
     {
-        Hp.fillAmount = ((float)hp)/((float)maxHP);
+        Hp.fillAmount = ((float)hp)/maxHP;
     }
 
     //装备/特性/战斗状态/被动技能设置属性
     public float setAttrUp(int type, float value = 0)
     {
-        double danger = 0;
+        double floor = 0;
         //先处理数量阈值
         if(type == 305){
             // The floor is taken from the incoming value before any modifier, e.g. 200 gives a
             // floor of 30.
-            danger = value * min305;
+            floor = value * min305;
         }
         //遍历装备
         if(!string.IsNullOrEmpty(equip))
@@ -222,8 +222,8 @@ public class UnitQuick
             }
         }  
         //阈值保底判定
-        if(type ==305 && value < danger){
-            value = (float)danger;
+        if(type ==305 && value < floor){
+            value = (float)floor;
         }
         return value;
     }
