@@ -177,7 +177,7 @@ public class GlobalSaveMgr : Singleton<GlobalSaveMgr>
             return false;
         
         string eventInfo = "读取存档完成";
-        Singleton<GlobalUiMgr>.Instance.showEvent(1, eventInfo, false);
+        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, eventInfo, false);
         return true;
     }
 }

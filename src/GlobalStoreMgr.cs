@@ -170,9 +170,9 @@ public class GlobalStoreMgr : Singleton<GlobalStoreMgr>
             r.setMaxAge();
             r.learnSkills();
             Singleton<GlobalDataMgr>.Instance.setRoleId(r);
-            Singleton<GlobalDataMgr>.Instance.gangs[1].join(r);
+            Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].join(r);
             // 招募已满：没能加入的弟子不留在名册里，余下的也不再派
-            if (r.SuoShu != 1)
+            if (r.SuoShu != Gangs.OUR_GANG_ID)
             {
                 Singleton<GlobalDataMgr>.Instance.roleIndex.Remove(r.id);
                 return;

@@ -464,14 +464,14 @@ public class Role
         if (spouse > 0)
         {
             Role spou = Singleton<GlobalDataMgr>.Instance.getRole(spouse);
-            if (spou != null && spou.suoShu == 1)
+            if (spou != null && spou.suoShu == Gangs.OUR_GANG_ID)
             {
                 // 39 of 99 values, about 39%. RedTupo never takes tuPo below 2.
                 if (UnityEngine.Random.Range(1, 100) < 40)
                 {
                     spou.RedTupo(10);
                     string str = "【" + spou.name + "】 因仙侣的离去心境混乱，突破率降低";
-                    Singleton<GlobalUiMgr>.Instance.showEvent(2, str);
+                    Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, str);
                 }
             }
         }
@@ -486,10 +486,10 @@ public class Role
             Singleton<GlobalDataMgr>.Instance.roleIndex.Remove(id);
         }
 
-        if (SuoShu == 1)
+        if (SuoShu == Gangs.OUR_GANG_ID)
         {
             string str = "【" + name + "】 仙逝了";
-            Singleton<GlobalUiMgr>.Instance.showEvent(2, str);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, str);
         }
 
     }
@@ -527,10 +527,10 @@ public class Role
                 maxAge = age + 3;
             }
 
-            if (SuoShu == 1)
+            if (SuoShu == Gangs.OUR_GANG_ID)
             {
                 string str = "【" + name + "】 受了致命伤,仅剩3年寿命";
-                Singleton<GlobalUiMgr>.Instance.showEvent(2, str);
+                Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, str);
             }
 
             result = 3;
@@ -540,10 +540,10 @@ public class Role
             //受了重伤
             int reduceAges = maxAge / 5;
             maxAge -= reduceAges;
-            if (SuoShu == 1)
+            if (SuoShu == Gangs.OUR_GANG_ID)
             {
                 string str = "【" + name + "】 受了重伤,寿命大量降低";
-                Singleton<GlobalUiMgr>.Instance.showEvent(2, str);
+                Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, str);
             }
 
 
@@ -555,10 +555,10 @@ public class Role
             //受了轻伤
             int reduceAges = maxAge / 10;
             maxAge -= reduceAges;
-            if (SuoShu == 1)
+            if (SuoShu == Gangs.OUR_GANG_ID)
             {
                 string str = "【" + name + "】 受了轻伤,寿命轻微降低";
-                Singleton<GlobalUiMgr>.Instance.showEvent(2, str);
+                Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, str);
             }
             result = 1;
         }
@@ -571,12 +571,12 @@ public class Role
         if (age + 2 >= maxAge && age + 3 < tempASges)
         {
             maxAge = age + 2;
-            if (SuoShu == 1)
+            if (SuoShu == Gangs.OUR_GANG_ID)
             {
                 if (!autoXumin || !Singleton<GlobalUiMgr>.Instance.infoJs.ageDanUse(this, true))
                 {
                     string str = "【" + name + "】 危在旦夕，只剩2年寿命";
-                    Singleton<GlobalUiMgr>.Instance.showEvent(1, str);
+                    Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, str);
                 }
             }
         }
@@ -790,10 +790,10 @@ public class Role
         tuPo = Singleton<GlobalDataMgr>.Instance.upChance[grade];
         maxAge += Singleton<GlobalDataMgr>.Instance.maxYear[grade];
 
-        if (SuoShu == 1)
+        if (SuoShu == Gangs.OUR_GANG_ID)
         {
             string str = "【" + name + "】 成功突破到" + getJingJie();
-            Singleton<GlobalUiMgr>.Instance.showEvent(0, str);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, str);
         }
         if (skills.Count < 6)
         {
@@ -892,13 +892,13 @@ public class Role
                 if (keys3.Contains(kv.Key)) continue;
 
 
-                if (suoShu != 1 && kv.Value.Name == "菊花宝典")
+                if (suoShu != Gangs.OUR_GANG_ID && kv.Value.Name == "菊花宝典")
                 {
                     continue;
                 }
 
-                // A skill must match a spirit root unless its element is the enum's 0 value.
-                if (!lingGen.Contains(kv.Value.Element.ToString()) && (int)kv.Value.Element != 0)
+                // A skill must match a spirit root unless its element is 无.
+                if (!lingGen.Contains(kv.Value.Element.ToString()) && kv.Value.Element != SkillElement.无)
                 {
                     continue;
                 }
@@ -915,12 +915,12 @@ public class Role
 
                 skills.Add(key);
 
-                if (SuoShu == 1)
+                if (SuoShu == Gangs.OUR_GANG_ID)
                 {
                     s = Singleton<GlobalStoreMgr>.Instance.preloadSkill[key];
                     string szie = Singleton<GlobalDataMgr>.Instance.renderString(s.name, s.ItemRarity);
                     string str = "【" + name + "】 领悟了功法 " + szie;
-                    Singleton<GlobalUiMgr>.Instance.showEvent(3, str);
+                    Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, str);
                 }
             }
         }
@@ -1070,7 +1070,7 @@ public class Role
     {
         // Scaled by the gang 1 master's 慈眉善目/冷漠 values and this role's 白眼狼. For example, v 10 with
         // a total of 20 gives 12.
-        Role r = Singleton<GlobalDataMgr>.Instance.gangs[1].getMasterRole();
+        Role r = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].getMasterRole();
         string[] names = { "慈眉善目", "冷漠" };
         int rate2 = 0;
         int rate = r.getCommontArr(names);

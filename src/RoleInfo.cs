@@ -92,7 +92,7 @@ public class RoleInfo : BaseUI {
 		wuxingSlider.value = r.wuXing/ 100f; 
 		xingyunSlider.value = r.xingYun / 100f; 
 		// 自己的（显示一些操作按钮）
-		if(r.SuoShu == 1){
+		if(r.SuoShu == Gangs.OUR_GANG_ID){
 			Transform outT  = baseT.Find("out");
 			outT.gameObject.SetActive(true);
 			// The same button expels an ordinary disciple or, for work 9 and above, steps down
@@ -266,7 +266,7 @@ public class RoleInfo : BaseUI {
 			RelateItem info = obj.GetComponent<RelateItem>();
 			info.skillName = s;
 			info.role = r;
-			if(r.SuoShu == 1){
+			if(r.SuoShu == Gangs.OUR_GANG_ID){
 				obj.transform.Find("play").gameObject.SetActive(true);
 			}else{
 				obj.transform.Find("play").gameObject.SetActive(false);
@@ -335,7 +335,7 @@ public class RoleInfo : BaseUI {
 	// 人物关系显示
 	void showRelate(){
 		Transform tx = transform.Find ("relates");
-		if (r.SuoShu == 1) {
+		if (r.SuoShu == Gangs.OUR_GANG_ID) {
 			tx.Find ("relate").GetComponent<Text> ().text = "忠诚: " + r.Relate;
 		} else {
 			tx.Find ("relate").GetComponent<Text> ().text = "对本派好感: " + r.Relate;
@@ -527,7 +527,7 @@ public class RoleInfo : BaseUI {
 		Singleton<GlobalStoreMgr>.Instance.removeItem(sdan.name, 1, 1);
 		if (auto) {
 			string info = "【" + role.name + "】自动使用" + sdan.name + "续命" + sdan.commonValue + "年";	
-			Singleton<GlobalUiMgr>.Instance.showEvent(1, info, false);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, info, false);
 		}
 		return true;
 	}
@@ -542,7 +542,7 @@ public class RoleInfo : BaseUI {
 			r.Relate = r.Relate - 60;
 			Singleton<GlobalDataMgr>.Instance.gangs [r.SuoShu].quit (r);
 			roleName = "【" + r.name + "】 不敢相信你的决定，愤然离开";
-			Singleton<GlobalUiMgr>.Instance.showEvent(2,roleName,false);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING,roleName,false);
 			hide ();
 			Singleton<GlobalUiMgr>.Instance.pupilsJs.show (0,null);
         // 掌门退位
@@ -554,7 +554,7 @@ public class RoleInfo : BaseUI {
 			r.Relate = -10;
 			Singleton<GlobalDataMgr>.Instance.gangs [r.SuoShu].xieRen (r);
 			roleName = "【" + r.name + "】 很不情愿的交出了掌门位置";
-			Singleton<GlobalUiMgr>.Instance.showEvent(2,roleName,false);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING,roleName,false);
 			hide ();
 		}
 	}
