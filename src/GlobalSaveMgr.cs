@@ -144,7 +144,7 @@ public class GlobalSaveMgr : Singleton<GlobalSaveMgr>
     //加载进度
     public bool LoadGame()
     {
-        SaveStruct saveV2 = null;
+        SaveStruct save = null;
         // The older encrypted file is read only once; afterwards loadOld is set and the Easy Save
         // file is used.
         if (PlayerPrefs.GetInt("loadOld", 0) == 0 && File.Exists(savePath))
@@ -154,15 +154,15 @@ public class GlobalSaveMgr : Singleton<GlobalSaveMgr>
             if (result == "")
                 return false;
             result = Utils.AES.Decrypt(result);
-            saveV2 = (SaveStruct)JsonConvert.DeserializeObject(result, typeof(SaveStruct));
-            loadStruct(saveV2, true);
+            save = (SaveStruct)JsonConvert.DeserializeObject(result, typeof(SaveStruct));
+            loadStruct(save, true);
         }
         else
         {
             if (!ES3.KeyExists("myData", "cundang.es3"))
                 return false;
-            saveV2 = (SaveStruct)ES3.Load("myData", "cundang.es3");
-            loadStruct(saveV2, false);
+            save = (SaveStruct)ES3.Load("myData", "cundang.es3");
+            loadStruct(save, false);
         }
         PlayerPrefs.SetInt("loadOld", 1);
         return true;
@@ -172,8 +172,8 @@ public class GlobalSaveMgr : Singleton<GlobalSaveMgr>
     {
         if (!ES3.KeyExists("myData", "localSave.es3"))
             return false;
-        SaveStruct saveV2 = (SaveStruct)ES3.Load("myData", "localSave.es3");
-        if (!loadStruct(saveV2, false))
+        SaveStruct save = (SaveStruct)ES3.Load("myData", "localSave.es3");
+        if (!loadStruct(save, false))
             return false;
         
         string eventInfo = "读取存档完成";

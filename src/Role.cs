@@ -246,64 +246,64 @@ public class Role
     public Role copy()
     {
 
-        Role rd = new Role();
-        rd.name = name;
-        rd.lingqi = 0;
-        rd.grade = grade;
-        rd.tuPo = tuPo;
-        rd.relate = relate;
+        Role newRole = new Role();
+        newRole.name = name;
+        newRole.lingqi = 0;
+        newRole.grade = grade;
+        newRole.tuPo = tuPo;
+        newRole.relate = relate;
 
 
         foreach (string lg in lingGen)
         {
-            rd.lingGen.Add(lg);
+            newRole.lingGen.Add(lg);
         }
 
         foreach (string tx in teXing)
         {
-            rd.teXing.Add(tx);
+            newRole.teXing.Add(tx);
         }
 
         foreach (string ski in skills)
         {
-            rd.skills.Add(ski);
+            newRole.skills.Add(ski);
         }
 
-        rd.maxAge = maxAge;
-        rd.age = age;
-        rd.qili = qili;
-        rd.tiZhi = tiZhi;
-        rd.wuXing = wuXing;
-        rd.xingYun = xingYun;
-        rd.gender = gender;
+        newRole.maxAge = maxAge;
+        newRole.age = age;
+        newRole.qili = qili;
+        newRole.tiZhi = tiZhi;
+        newRole.wuXing = wuXing;
+        newRole.xingYun = xingYun;
+        newRole.gender = gender;
 
 
         switch (lingGen.Count)
         {
             case 1:
-                rd.xiShou = 45;
+                newRole.xiShou = 45;
                 break;
             case 2:
-                rd.xiShou = 30;
+                newRole.xiShou = 30;
                 break;
             case 3:
-                rd.xiShou = 20;
+                newRole.xiShou = 20;
                 break;
             case 4:
-                rd.xiShou = 15;
+                newRole.xiShou = 15;
                 break;
             case 5:
-                rd.xiShou = 10;
+                newRole.xiShou = 10;
                 break;
         }
 
         if (equip != null || equip != "")
         {
-            rd.equip = equip;
+            newRole.equip = equip;
         }
 
 
-        return rd;
+        return newRole;
     }
 
     /// <summary>
@@ -317,7 +317,7 @@ public class Role
         int chance = 6;
         // Element-linked traits, kept out of the general pool so they come only from the element
         // rolls below.
-        List<string> unowerTexing = new List<string>{
+        List<string> lingGenTexing = new List<string>{
             "灵脉嗅觉",
             "玄龟血脉",
             "海之子",
@@ -407,7 +407,7 @@ public class Role
             {
                 if (UnityEngine.Random.Range(1, 100) < chance && txCount < 3)
                 {
-                    if (!unowerTexing.Contains(fName) && kv.Value.canGet)
+                    if (!lingGenTexing.Contains(fName) && kv.Value.canGet)
                     {
                         teXing.Add(fName);
                         txCount++;
@@ -427,10 +427,10 @@ public class Role
     /// </summary>
     public void changeWork(int type)
     {
-        int typeCount = Singleton<GlobalDataMgr>.Instance.commonInt["work" + type];
-        if (typeCount > 0)
+        int holderId = Singleton<GlobalDataMgr>.Instance.commonInt["work" + type];
+        if (holderId > 0)
         {
-            Singleton<GlobalDataMgr>.Instance.roleIndex[typeCount].work = 0;
+            Singleton<GlobalDataMgr>.Instance.roleIndex[holderId].work = 0;
         }
 
         if (work > 0)
@@ -478,8 +478,7 @@ public class Role
 
         if (UnityEngine.PlayerPrefs.GetInt("gameMode") == 4)
         {
-            int b = 100;
-            Singleton<GlobalDataMgr>.Instance.gangs[b].join(this);
+            Singleton<GlobalDataMgr>.Instance.gangs[100].join(this);
         }
         else
         {
@@ -505,7 +504,7 @@ public class Role
         int i = UnityEngine.Random.Range(0, 100);
         // maxAge before injury, used below to tell whether this battle is what pushed the role
         // near death.
-        int tempASges = maxAge;
+        int oldMaxAge = maxAge;
         int extraReduce = 0;
 
         if (UnityEngine.PlayerPrefs.GetInt("gameMode") == 3)
@@ -568,7 +567,7 @@ public class Role
 
         // Applies only if the role had more than 3 years left before the battle. The warning is
         // skipped when auto-extend is on and ageDanUse succeeds.
-        if (age + 2 >= maxAge && age + 3 < tempASges)
+        if (age + 2 >= maxAge && age + 3 < oldMaxAge)
         {
             maxAge = age + 2;
             if (SuoShu == Gangs.OUR_GANG_ID)
@@ -591,7 +590,7 @@ public class Role
     /// </summary>
     public int getZhanLi()
     {
-        int base1 = (qili + tiZhi + xingYun + wuXing) / 4;
+        int avgZiZhi = (qili + tiZhi + xingYun + wuXing) / 4;
 
         //去重
         Dictionary<int, int> skillR = new Dictionary<int, int>();
@@ -633,7 +632,7 @@ public class Role
             Item e = Singleton<GlobalStoreMgr>.Instance.preloadDic[equip];
             sRate *= e.ItemRarity * 0.15 + 1;
         }
-        return (int)((double)Singleton<GlobalDataMgr>.Instance.baseZhanli[grade] * (100 + base1) / 100 * sRate);
+        return (int)((double)Singleton<GlobalDataMgr>.Instance.baseZhanli[grade] * (100 + avgZiZhi) / 100 * sRate);
     }
 
     public string getJingJie(int curGrade = -1)
@@ -674,13 +673,13 @@ public class Role
     {
         decimal levelFloor = grade - 1;
         // Divides by 110, so tiZhi only adds once it exceeds 10. levelFloor is not clamped here.
-        decimal atkTemp = (levelFloor * 8 + (decimal)Math.Pow((double)(Math.Floor(levelFloor / 3)), 2) * 10 + 10) * (tiZhi + 100) / 110 * (wuXing / 2 + 100) / 100;
+        decimal defTemp = (levelFloor * 8 + (decimal)Math.Pow((double)(Math.Floor(levelFloor / 3)), 2) * 10 + 10) * (tiZhi + 100) / 110 * (wuXing / 2 + 100) / 100;
         if (levelFloor > 23)
         {
-            atkTemp = (levelFloor * 14 + (decimal)Math.Pow((double)(Math.Floor(levelFloor / 3)), 2) * 10 + 10) * (tiZhi + 100) / 110 * (wuXing / 2 + 100) / 100;
+            defTemp = (levelFloor * 14 + (decimal)Math.Pow((double)(Math.Floor(levelFloor / 3)), 2) * 10 + 10) * (tiZhi + 100) / 110 * (wuXing / 2 + 100) / 100;
         }
-        atkTemp = (int)setAttrUp(102, (float)atkTemp);
-        return Convert.ToInt32(atkTemp);
+        defTemp = (int)setAttrUp(102, (float)defTemp);
+        return Convert.ToInt32(defTemp);
     }
 
     public int getHP()
@@ -688,13 +687,13 @@ public class Role
         decimal levelFloor = grade - 1;
         // Divides by 90, so tiZhi 0 already gives ×1.11. Example: grade 1, tiZhi 80, wuXing 40
         // gives 100 × 2 × 1.1 = 220.
-        decimal atkTemp = (levelFloor * 130 + (decimal)Math.Pow((double)(Math.Floor(levelFloor / 3)), 2) * 95 + 100) * (tiZhi + 100) / 90 * (wuXing / 4 + 100) / 100;
+        decimal hpTemp = (levelFloor * 130 + (decimal)Math.Pow((double)(Math.Floor(levelFloor / 3)), 2) * 95 + 100) * (tiZhi + 100) / 90 * (wuXing / 4 + 100) / 100;
         if (levelFloor > 23)
         {
-            atkTemp = (levelFloor * 450 + (decimal)Math.Pow((double)(Math.Floor(levelFloor / 3)), 2) * 95 + 100) * (tiZhi + 100) / 90 * (wuXing / 4 + 100) / 100;
+            hpTemp = (levelFloor * 450 + (decimal)Math.Pow((double)(Math.Floor(levelFloor / 3)), 2) * 95 + 100) * (tiZhi + 100) / 90 * (wuXing / 4 + 100) / 100;
         }
-        atkTemp = (int)setAttrUp(103, (float)atkTemp);
-        return Convert.ToInt32(atkTemp);
+        hpTemp = (int)setAttrUp(103, (float)hpTemp);
+        return Convert.ToInt32(hpTemp);
     }
     public float getCRI()
     {
@@ -849,47 +848,47 @@ public class Role
     /// </summary>
     public RoleSkill learnSkill(int upRate = 0)
     {
-        int grade2 = grade + upRate;
+        int skillGrade = grade + upRate;
         RoleSkill s = ScriptableObject.CreateInstance<RoleSkill>();
-        List<string> keys3 = new List<string>{"反击","自爆","停顿"};
+        List<string> excludeSkills = new List<string>{"反击","自爆","停顿"};
 
-        // Thresholds out of 100; a lower roll reaches a higher tier. With grade2 10 and no skills
+        // Thresholds out of 100; a lower roll reaches a higher tier. With skillGrade 10 and no skills
         // they are 80, 35, 4 and 1.67, so a roll of 3 gives rarity 4 and a roll of 90 gives
         // nothing. Only tiers 2–3 shrink as more skills are known.
-        float rareFormat = grade2 * 8f / (skills.Count + 1);
-        float rareFormat2 = grade2 * 3.5f / (skills.Count + 1);
-        float rareFormat3 = grade2 / 2.5f;
-        float rareFormat4 = grade2 / 6f;
+        float rareFormat = skillGrade * 8f / (skills.Count + 1);
+        float rareFormat2 = skillGrade * 3.5f / (skills.Count + 1);
+        float rareFormat3 = skillGrade / 2.5f;
+        float rareFormat4 = skillGrade / 6f;
 
-        float rand3 = UnityEngine.Random.Range(0f, 100f);
+        float rand = UnityEngine.Random.Range(0f, 100f);
 
         int rareRate = 0;
-        if (rand3 <= rareFormat)
+        if (rand <= rareFormat)
         {
             rareRate = 2;
 
         }
-        if (rand3 <= rareFormat2)
+        if (rand <= rareFormat2)
         {
             rareRate = 3;
 
         }
-        if (rand3 <= rareFormat3)
+        if (rand <= rareFormat3)
         {
             rareRate = 4;
         }
-        if (rand3 <= rareFormat4)
+        if (rand <= rareFormat4)
         {
             rareRate = 5;
         }
 
         if (rareRate != 0)
         {
-            List<RoleSkill> keys2 = new List<RoleSkill>();
+            List<RoleSkill> candidates = new List<RoleSkill>();
 
             foreach (KeyValuePair<string, RoleSkill> kv in Singleton<GlobalStoreMgr>.Instance.preloadSkill)
             {
-                if (keys3.Contains(kv.Key)) continue;
+                if (excludeSkills.Contains(kv.Key)) continue;
 
 
                 if (suoShu != Gangs.OUR_GANG_ID && kv.Value.Name == "菊花宝典")
@@ -905,21 +904,21 @@ public class Role
 
                 if (kv.Value.ItemRarity == rareRate && !skills.Contains(kv.Value.Name))
                 {
-                    keys2.Add(kv.Value);
+                    candidates.Add(kv.Value);
                 }
             }
 
-            if (keys2.Count > 0)
+            if (candidates.Count > 0)
             {
-                string key = keys2[UnityEngine.Random.Range(0, keys2.Count)].Name;
+                string key = candidates[UnityEngine.Random.Range(0, candidates.Count)].Name;
 
                 skills.Add(key);
 
                 if (SuoShu == Gangs.OUR_GANG_ID)
                 {
                     s = Singleton<GlobalStoreMgr>.Instance.preloadSkill[key];
-                    string szie = Singleton<GlobalDataMgr>.Instance.renderString(s.name, s.ItemRarity);
-                    string str = "【" + name + "】 领悟了功法 " + szie;
+                    string skillName = Singleton<GlobalDataMgr>.Instance.renderString(s.name, s.ItemRarity);
+                    string str = "【" + name + "】 领悟了功法 " + skillName;
                     Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, str);
                 }
             }
@@ -1072,12 +1071,12 @@ public class Role
         // a total of 20 gives 12.
         Role r = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].getMasterRole();
         string[] names = { "慈眉善目", "冷漠" };
-        int rate2 = 0;
+        int rateSum = 0;
         int rate = r.getCommontArr(names);
-        rate2 += rate;
-        rate2 += getCommontValue("白眼狼");
+        rateSum += rate;
+        rateSum += getCommontValue("白眼狼");
 
-        relate += v * (100 + rate2) / 100;
+        relate += v * (100 + rateSum) / 100;
         if (relate > 100) relate = 100;
     }
 
@@ -1233,8 +1232,8 @@ public class Role
         initData();
 
         // Traits must have rarity at least level − 1, and never below 1.
-        int level2 = level - 1;
-        if (level2 < 1) level2 = 1;
+        int minRarity = level - 1;
+        if (minRarity < 1) minRarity = 1;
         teXing = new List<string>();
 
         int txCount = 0;
@@ -1245,7 +1244,7 @@ public class Role
             string fName = kv.Value.Name;
             if (UnityEngine.Random.Range(1, 100) < chance && txCount < 3)
             {
-                if (kv.Value.ItemRarity >= level2 && kv.Value.canGet)
+                if (kv.Value.ItemRarity >= minRarity && kv.Value.canGet)
                 {
                     teXing.Add(fName);
                     txCount++;
@@ -1255,12 +1254,12 @@ public class Role
 
         // Each aptitude gains between addLevel and 2 × addLevel − 1, capped at 100. Level 3 gives
         // +12..23.
-        int addLevel = level * 4 * 1;
+        int addLevel = level * 4;
 
-        qili += UnityEngine.Random.Range(0, (int)(1 * addLevel)) + addLevel;
-        tiZhi += UnityEngine.Random.Range(0, (int)(1 * addLevel)) + addLevel;
-        xingYun += UnityEngine.Random.Range(0, (int)(1 * addLevel)) + addLevel;
-        wuXing += UnityEngine.Random.Range(0, (int)(1 * addLevel)) + addLevel;
+        qili += UnityEngine.Random.Range(0, addLevel) + addLevel;
+        tiZhi += UnityEngine.Random.Range(0, addLevel) + addLevel;
+        xingYun += UnityEngine.Random.Range(0, addLevel) + addLevel;
+        wuXing += UnityEngine.Random.Range(0, addLevel) + addLevel;
 
         if (qili > 100) qili = 100;
         if (tiZhi > 100) tiZhi = 100;
@@ -1296,15 +1295,15 @@ public class Role
     /// </summary>
     public void setSkill(List<string> sks)
     {
-        int skCount2 = sks.Count;
-        int skCount = skills.Count;
+        int newCount = sks.Count;
+        int oldCount = skills.Count;
         foreach (string sk in skills)
         {
-            if (skCount2 < skCount && !sks.Contains(sk))
+            if (newCount < oldCount && !sks.Contains(sk))
             {
                 sks.Add(sk);
-                skCount2++;
-                if (skCount2 == skCount)
+                newCount++;
+                if (newCount == oldCount)
                 {
                     break;
                 }

@@ -59,8 +59,7 @@ public class RoleInfo : BaseUI {
 	public void showTexing(int index){
 		// Looks up the description by feature name, so index must be below r.teXing.Count and the
 		// name must be a key of preloadFeature.
-		string fname = Singleton<GlobalStoreMgr>.Instance.preloadFeature [r.teXing [index]].Description;
-		Singleton<GlobalUiMgr>.Instance.tipJs.showAlert (fname);
+		Singleton<GlobalUiMgr>.Instance.tipJs.showAlert (Singleton<GlobalStoreMgr>.Instance.preloadFeature [r.teXing [index]].Description);
 	}
 
 	// 切换属性面板
@@ -255,7 +254,7 @@ public class RoleInfo : BaseUI {
 			if(index < skillsT.childCount){
 				obj = skillsT.GetChild(index).gameObject;
 			}else{
-				obj = Instantiate (skillsT.GetChild(0).gameObject) as GameObject;
+				obj = Instantiate (skillsT.GetChild(0).gameObject);
 				obj.transform.SetParent (skillsT);
 				// SetParent keeps the world scale, so the clone's scale is reset to 1 to match the
 				// existing rows.
@@ -292,7 +291,7 @@ public class RoleInfo : BaseUI {
 			if(index < skillsT.childCount){
 				obj = skillsT.GetChild(index).gameObject;
 			}else{
-				obj = Instantiate (skillsT.GetChild(0).gameObject) as GameObject;
+				obj = Instantiate (skillsT.GetChild(0).gameObject);
 				obj.transform.SetParent (skillsT);
 				obj.GetComponent<RectTransform> ().localScale = new Vector3(1,1,1);
 			}
@@ -340,14 +339,10 @@ public class RoleInfo : BaseUI {
 		} else {
 			tx.Find ("relate").GetComponent<Text> ().text = "对本派好感: " + r.Relate;
 		}
-		Transform shifu = tx.Find ("shifu");
-		showOneRelate (shifu, r.master);
-		shifu = tx.Find ("peiou");
-		showOneRelate (shifu, r.spouse);
-		shifu = tx.Find ("father");
-		showOneRelate (shifu, r.father);
-		shifu = tx.Find ("mother");
-		showOneRelate (shifu, r.mother);
+		showOneRelate (tx.Find ("shifu"), r.master);
+		showOneRelate (tx.Find ("peiou"), r.spouse);
+		showOneRelate (tx.Find ("father"), r.father);
+		showOneRelate (tx.Find ("mother"), r.mother);
 		showDuoRelate ("tudi", r.pupils);
 		showDuoRelate ("haoyou", r.friends);
 		showDuoRelate ("diren", r.enemies);
@@ -362,11 +357,11 @@ public class RoleInfo : BaseUI {
 			if (i > list.Count) {
 				obj.gameObject.SetActive (false);
 			} else {
-				Role roleId = Singleton<GlobalDataMgr>.Instance.getRole (list [i - 1]);
-				if (roleId != null) {
+				Role role = Singleton<GlobalDataMgr>.Instance.getRole (list [i - 1]);
+				if (role != null) {
 					obj.gameObject.SetActive (true);
-					obj.Find ("Text").GetComponent<Text> ().text = roleId.name;
-					obj.GetComponent<RelateItem> ().role = roleId;
+					obj.Find ("Text").GetComponent<Text> ().text = role.name;
+					obj.GetComponent<RelateItem> ().role = role;
 				} else {
 					obj.gameObject.SetActive (true);
 					obj.Find ("Text").GetComponent<Text> ().text = "仙逝";
@@ -376,19 +371,19 @@ public class RoleInfo : BaseUI {
 		}
 	}
 
-	void showOneRelate(Transform shifu,int rid){
+	void showOneRelate(Transform slot,int rid){
 		if (rid > 0) {
 			if (Singleton<GlobalDataMgr>.Instance.roleIndex.ContainsKey (rid)) {
-				Role roleId = Singleton<GlobalDataMgr>.Instance.roleIndex [rid];
-				shifu.Find ("Text").GetComponent<Text> ().text = roleId.name;
-				shifu.GetComponent<RelateItem> ().role = roleId;
+				Role role = Singleton<GlobalDataMgr>.Instance.roleIndex [rid];
+				slot.Find ("Text").GetComponent<Text> ().text = role.name;
+				slot.GetComponent<RelateItem> ().role = role;
 			} else {
-				shifu.Find ("Text").GetComponent<Text> ().text = "仙逝";
-				shifu.GetComponent<RelateItem> ().role = null;
+				slot.Find ("Text").GetComponent<Text> ().text = "仙逝";
+				slot.GetComponent<RelateItem> ().role = null;
 			}
 		} else {
-			shifu.Find ("Text").GetComponent<Text> ().text = "未知";
-			shifu.GetComponent<RelateItem> ().role = null;
+			slot.Find ("Text").GetComponent<Text> ().text = "未知";
+			slot.GetComponent<RelateItem> ().role = null;
 		}
 	}
 
@@ -419,8 +414,7 @@ public class RoleInfo : BaseUI {
 				return;
 			} else {
 				Singleton<GlobalStoreMgr>.Instance.removeItem (danyaoName, 1, 1);
-				int tupo = 5;
-				r.addTupo (tupo);
+				r.addTupo (5);
 				r.addRelate (5);
             }
             break;
@@ -535,14 +529,12 @@ public class RoleInfo : BaseUI {
 	// 驱逐弟子
 	public void quitRole(){
 		// 一般弟子驱逐
-		string roleName ;
 		// Below work 9 the role leaves the sect with 60 less relate; otherwise it only steps down,
 		// which needs at least two pupils to pass the post on.
 		if (r.work < 9) {
 			r.Relate = r.Relate - 60;
 			Singleton<GlobalDataMgr>.Instance.gangs [r.SuoShu].quit (r);
-			roleName = "【" + r.name + "】 不敢相信你的决定，愤然离开";
-			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING,roleName,false);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING,"【" + r.name + "】 不敢相信你的决定，愤然离开",false);
 			hide ();
 			Singleton<GlobalUiMgr>.Instance.pupilsJs.show (0,null);
         // 掌门退位
@@ -553,8 +545,7 @@ public class RoleInfo : BaseUI {
 			}
 			r.Relate = -10;
 			Singleton<GlobalDataMgr>.Instance.gangs [r.SuoShu].xieRen (r);
-			roleName = "【" + r.name + "】 很不情愿的交出了掌门位置";
-			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING,roleName,false);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING,"【" + r.name + "】 很不情愿的交出了掌门位置",false);
 			hide ();
 		}
 	}
