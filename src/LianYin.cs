@@ -102,7 +102,7 @@ public class LianYin : BaseUI
     List<Role> selectFilter(int type)
     {
         var tf = new List<Role>();
-        foreach (int roleItemId in Singleton<GlobalDataMgr>.Instance.gangs[1].pupils)
+        foreach (int roleItemId in Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].pupils)
         {
             var role = Singleton<GlobalDataMgr>.Instance.roleIndex[roleItemId];
             if (type <= 1)

@@ -57,7 +57,7 @@ public class Login : MonoBehaviour
                     if (data.code == 0)
                     {
                         var v = "下载完成";
-                        Singleton<GlobalUiMgr>.Instance.showEvent(1, v, false);
+                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, v, false);
                         Singleton<GlobalSaveMgr>.Instance.downString(data.data);
                     }
                     else

@@ -161,7 +161,7 @@ public class PupilItem : MonoBehaviour
             transform.Find("action").GetComponent<Text>().text = r.pupils.Count + "";
             transform.Find("grade").GetComponent<Text>().text = r.getZhanLi(false) + "";
             // The player's own sect shows a fixed label in place of a relation value.
-            if (r.id == 1)
+            if (r.id == Gangs.OUR_GANG_ID)
             {
                 transform.Find("equip").GetComponent<Text>().text = "本门";
             } else

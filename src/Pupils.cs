@@ -35,7 +35,7 @@ public class Pupils : BaseUI
         data["equip"] = "装备";
         data["renMing"] = "操作";
         list = new List<Role>();
-        foreach (int id in Singleton<GlobalDataMgr>.Instance.gangs[1].pupils)
+        foreach (int id in Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].pupils)
         {
             Role role = Singleton<GlobalDataMgr>.Instance.roleIndex[id];
             list.Add(role);
@@ -62,7 +62,7 @@ public class Pupils : BaseUI
     public void showInvite()
     {
         List<Role> candidates = new List<Role>();
-        foreach (int id in Singleton<GlobalDataMgr>.Instance.gangs[1].pupils)
+        foreach (int id in Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].pupils)
         {
             Role pupil = Singleton<GlobalDataMgr>.Instance.roleIndex[id];
             // Only disciples with Relate of at least 20 bring their friends in as candidates.
@@ -73,7 +73,7 @@ public class Pupils : BaseUI
                     Role friend = Singleton<GlobalDataMgr>.Instance.getRole(friendId);
                     // Friends already in sect 1, in sect -1, already listed, or with work 9 or
                     // above are skipped, so each friend appears once.
-                    if (friend != null && friend.SuoShu != 1 && friend.SuoShu != -1 && !candidates.Contains(friend) && friend.work < 9)
+                    if (friend != null && friend.SuoShu != Gangs.OUR_GANG_ID && friend.SuoShu != -1 && !candidates.Contains(friend) && friend.work < 9)
                     {
                         candidates.Add(friend);
                     }
@@ -95,7 +95,7 @@ public class Pupils : BaseUI
             // Roles belonging to the monster nest are listed but can never be recruited.
             if (role.suoShu == Gangs.MONSTER_NEST_ID)
             {
-                Singleton<GlobalUiMgr>.Instance.showEvent(1, "妖族无法招募", false);
+                Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, "妖族无法招募", false);
                 return;
             }
             int cost = getInviteValue(role);
@@ -108,15 +108,15 @@ public class Pupils : BaseUI
                     int change = -20;
                     Gangs gang = Singleton<GlobalDataMgr>.Instance.gangs[role.SuoShu];
                     gang.changeWaiJiao(change);
-                    Singleton<GlobalUiMgr>.Instance.showEvent(1, "<" + gang.name + "> 与我派关系降低" + change, false);
+                    Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, "<" + gang.name + "> 与我派关系降低" + change, false);
                 }
-                Singleton<GlobalDataMgr>.Instance.gangs[1].join(role);
+                Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].join(role);
                 // Rebuilding the list drops the recruited role, since it now belongs to sect 1 and
                 // fails the filter above.
                 showInvite();
                 return;
             }
-            Singleton<GlobalUiMgr>.Instance.showEvent(1, "您没有足够的灵石", false);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, "您没有足够的灵石", false);
         };
         list = candidates;
         Dictionary<string, string> data = new Dictionary<string, string>();
@@ -140,7 +140,7 @@ public class Pupils : BaseUI
 
     public void showItemUse(selectRole sel = null)
     {
-        convertToList(Singleton<GlobalDataMgr>.Instance.gangs[1].pupils);
+        convertToList(Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].pupils);
         Dictionary<string, string> data = new Dictionary<string, string>();
         data["title"] = "选择要赠予的弟子";
         data["zizhi"] = "职位";
@@ -157,7 +157,7 @@ public class Pupils : BaseUI
             // The role gets an id before joining, because applicants built in reloadData are not
             // yet in the role index.
             Singleton<GlobalDataMgr>.Instance.setRoleId(role);
-            Singleton<GlobalDataMgr>.Instance.gangs[1].join(role);
+            Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].join(role);
             Singleton<GlobalDataMgr>.Instance.newDizi.Remove(role);
             // Redrawing goes through reloadData again, but a fresh batch is only drawn once the
             // interval has passed, so the shortened list stays.
@@ -294,7 +294,7 @@ public class Pupils : BaseUI
             data["renMing"] = "操作";
         }
         list = new List<Role>();
-        foreach (int id in Singleton<GlobalDataMgr>.Instance.gangs[1].pupils)
+        foreach (int id in Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].pupils)
         {
             Role role = Singleton<GlobalDataMgr>.Instance.roleIndex[id];
             // Appointment types 1 to 9 leave out roles whose work is 9. The plain list and the

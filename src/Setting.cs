@@ -89,7 +89,7 @@ public class Setting : BaseUI
 
             string info;
             info = "【天降神兵】\n 你的行为惊动上界，派下小队支援各派"; 
-            Singleton<GlobalUiMgr>.Instance.showEvent(2,info,false);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING,info,false);
         }
         else if (mode == 4)
         { // 干脆顺道把值写了

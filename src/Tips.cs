@@ -25,7 +25,7 @@ public class Tips : MonoBehaviour
         if (gameMode == 3)
         {
             panel.Find("title").GetComponent<Text>().text = "唯吾独尊(难度"+ GlobalDataMgr.Instance.commonInt["challengeLv"] + ")-成就达成";
-            var gang = GlobalDataMgr.Instance.gangs[1];
+            var gang = GlobalDataMgr.Instance.gangs[Gangs.OUR_GANG_ID];
             panel.Find("men").GetComponent<Text>().text = "使用门派: "+gang.name+"("+gang.comeFrom+")";
             // Whole years plus one: month 30 shows "3年".
             var time = GlobalDataMgr.Instance.commonInt["month"]/12 + 1;

@@ -121,7 +121,7 @@ namespace Script.Scene
                 Singleton<GlobalDataMgr>.Instance.roleIndex.Add(son.id, son);
             }
             // Only the display name changes; comeFrom still holds the origin name.
-            Gangs defGang = Singleton<GlobalDataMgr>.Instance.gangs[1];
+            Gangs defGang = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID];
             defGang.name = name;
 
             Gangs newNanRenGang = new Gangs();
