@@ -101,7 +101,7 @@ public class LianYin : BaseUI
     /// </summary>
     List<Role> selectFilter(int type)
     {
-        var tf = new List<Role>();
+        var candidates = new List<Role>();
         foreach (int roleItemId in Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].pupils)
         {
             var role = Singleton<GlobalDataMgr>.Instance.roleIndex[roleItemId];
@@ -109,7 +109,7 @@ public class LianYin : BaseUI
             {
                 if (role.spouse <= 0 && role.gender == type)
                 {
-                    tf.Add(role);
+                    candidates.Add(role);
                 }
             }
             else if (type == 5)
@@ -118,7 +118,7 @@ public class LianYin : BaseUI
                 // excluded so a role cannot become its own master.
                 if (role.pupils.Count < 3 && role != tudi)
                 {
-                    tf.Add(role);
+                    candidates.Add(role);
                 }
             }
             else if (type == 6)
@@ -127,11 +127,11 @@ public class LianYin : BaseUI
                 // already chosen, so a role cannot become its own apprentice.
                 if (role.master <= 0 && role != shifu)
                 {
-                    tf.Add(role);
+                    candidates.Add(role);
                 }
             }
         }
-        return tf;
+        return candidates;
     }
     public void jieHun()
     {

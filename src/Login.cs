@@ -56,8 +56,7 @@ public class Login : MonoBehaviour
                     var data = (DownDic)JsonConvert.DeserializeObject(response.DataAsText, typeof(DownDic));
                     if (data.code == 0)
                     {
-                        var v = "下载完成";
-                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, v, false);
+                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, "下载完成", false);
                         Singleton<GlobalSaveMgr>.Instance.downString(data.data);
                     }
                     else
@@ -246,22 +245,22 @@ public class Login : MonoBehaviour
 
         var stamp = GetTimeStamp().ToString();
         dic.Add("timestamp", stamp);
-        var ss = "";
+        var sign = "";
         // Pairs are sorted by key so the signature string is built in a fixed order, for example
         // "access_key=...&grant_type=password&password=...&timestamp=...&username=...&", and then
         // the sign key is appended.
-        var dd = dic.OrderBy(o => o.Key).ToDictionary(p => p.Key, o => o.Value);
-        foreach (KeyValuePair<string, string> item in dd)
+        var sorted = dic.OrderBy(o => o.Key).ToDictionary(p => p.Key, o => o.Value);
+        foreach (KeyValuePair<string, string> item in sorted)
         {
             if (item.Key == "timestamp")
             {
                 // Parsing the timestamp as int drops any formatting, so it appears in the signed
                 // string as plain digits.
-                ss += item.Key + "=" + int.Parse(item.Value) + "&";
+                sign += item.Key + "=" + int.Parse(item.Value) + "&";
             }
             else
             {
-                ss += item.Key + "=" + item.Value + "&";
+                sign += item.Key + "=" + item.Value + "&";
             }
         }
         string jsonStr = JsonConvert.SerializeObject(dic);
@@ -269,11 +268,11 @@ public class Login : MonoBehaviour
         // number so the body carries it as a number, in the same form as the signed string.
         jsonStr = jsonStr.Replace("\"" + stamp + "\"", stamp);
         request.RawData = Encoding.UTF8.GetBytes(jsonStr);
-        ss += "key=" + "YOUR_SIGN_KEY";
-        ss = md5String(ss);
+        sign += "key=" + "YOUR_SIGN_KEY";
+        sign = md5String(sign);
         // The header holds the MD5 of the sorted key=value string with the sign key appended, in
         // uppercase hex.
-        request.AddHeader("X-AC-S", ss);
+        request.AddHeader("X-AC-S", sign);
         request.Send();
     }
     public void guestLogin()

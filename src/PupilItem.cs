@@ -54,47 +54,47 @@ public class PupilItem : MonoBehaviour
         setText(EquipTxt, role, setData["equip"]);
     }
 
-    void setText(Text equipTxt, Role r, string type)
+    void setText(Text cellText, Role r, string type)
     {
-        equipTxt.color = Color.white;
+        cellText.color = Color.white;
         switch (type)
         {
             case "装备":
                 Item item;
                 if (r.equip != null && r.equip != "")
                 {
-                    equipTxt.text = r.equip;
+                    cellText.text = r.equip;
                     // Every non-empty equipment name must exist in preloadDic or the lookup
                     // throws.
                     item = GlobalStoreMgr.Instance.preloadDic[r.equip];
-                    equipTxt.color = GlobalDataMgr.Instance.levelColor[item.ItemRarity];
+                    cellText.color = GlobalDataMgr.Instance.levelColor[item.ItemRarity];
                 }
                 else
                 {
-                    equipTxt.text = "无";
+                    cellText.text = "无";
                 }
                 break;
             case "所需灵石":
-                equipTxt.text = pupils.getInviteValue(role) + "";
+                cellText.text = pupils.getInviteValue(role) + "";
                 break;
             case "总资质":
-                equipTxt.text = (role.qili + role.wuXing + role.tiZhi + role.xingYun) + "";
+                cellText.text = (role.qili + role.wuXing + role.tiZhi + role.xingYun) + "";
                 break;
             case "效率加成":
                 // Needs a numeric "work" entry in the config data.
-                equipTxt.text = role.getXiaoLv(int.Parse(setData["work"])) + "%";
+                cellText.text = role.getXiaoLv(int.Parse(setData["work"])) + "%";
                 break;
             case "战力":
-                equipTxt.text = role.getZhanLi() + "";
+                cellText.text = role.getZhanLi() + "";
                 break;
             case "状态":
-                equipTxt.text = (role.battleStatus*100).ToString("0.0") + "%";
+                cellText.text = (role.battleStatus*100).ToString("0.0") + "%";
                 break;
             case "职位":
-                equipTxt.text = role.getWork();
+                cellText.text = role.getWork();
                 break;
             case "门派":
-                equipTxt.text = GlobalDataMgr.Instance.gangs[role.SuoShu].name;
+                cellText.text = GlobalDataMgr.Instance.gangs[role.SuoShu].name;
                 break;
             case "功法强度":
                 int count = 0;
@@ -105,7 +105,7 @@ public class PupilItem : MonoBehaviour
                     // skills give 18, and one 5-star skill gives 25.
                     count += star * star;
                 }
-                equipTxt.text = count + "";
+                cellText.text = count + "";
                 break;
             case "特性强度":
                 int tCount = 0;
@@ -114,7 +114,7 @@ public class PupilItem : MonoBehaviour
                     int star = GlobalStoreMgr.Instance.preloadFeature[val].ItemRarity;
                     tCount += star * star;
                 }
-                equipTxt.text = tCount + "";
+                cellText.text = tCount + "";
                 break;
         }
     }
@@ -156,17 +156,17 @@ public class PupilItem : MonoBehaviour
         }
         else
         {
-            Gangs r = gangs;
-            transform.Find("name").Find("Text").GetComponent<Text>().text = r.name;
-            transform.Find("action").GetComponent<Text>().text = r.pupils.Count + "";
-            transform.Find("grade").GetComponent<Text>().text = r.getZhanLi(false) + "";
+            Gangs gang = gangs;
+            transform.Find("name").Find("Text").GetComponent<Text>().text = gang.name;
+            transform.Find("action").GetComponent<Text>().text = gang.pupils.Count + "";
+            transform.Find("grade").GetComponent<Text>().text = gang.getZhanLi(false) + "";
             // The player's own sect shows a fixed label in place of a relation value.
-            if (r.id == Gangs.OUR_GANG_ID)
+            if (gang.id == Gangs.OUR_GANG_ID)
             {
                 transform.Find("equip").GetComponent<Text>().text = "本门";
             } else
             {
-                transform.Find("equip").GetComponent<Text>().text = r.waiJiao+"";
+                transform.Find("equip").GetComponent<Text>().text = gang.waiJiao+"";
             }
             transform.Find("renMing").gameObject.SetActive(false);
         }

@@ -77,19 +77,17 @@ public class Setting : BaseUI
             }
             foreach (KeyValuePair<int, Gangs> kv in Singleton<GlobalDataMgr>.Instance.gangs)
             {
-                Gangs roleIn = kv.Value;
+                Gangs gang = kv.Value;
                 // 所有门派设置已灭绝状态
-                roleIn.isDead = true;
+                gang.isDead = true;
                 // 额外支援一波
-                if(roleIn.id > 1 && roleIn.id != Gangs.MONSTER_NEST_ID && roleIn.id != 100){
-                    roleIn.waiJiao = -100;
-                    Singleton<GlobalUiMgr>.Instance.menpaiJs.zhiYuan(roleIn,lv);
+                if(gang.id > 1 && gang.id != Gangs.MONSTER_NEST_ID && gang.id != 100){
+                    gang.waiJiao = -100;
+                    Singleton<GlobalUiMgr>.Instance.menpaiJs.zhiYuan(gang,lv);
                 }
             }
 
-            string info;
-            info = "【天降神兵】\n 你的行为惊动上界，派下小队支援各派"; 
-            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING,info,false);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING,"【天降神兵】\n 你的行为惊动上界，派下小队支援各派",false);
         }
         else if (mode == 4)
         { // 干脆顺道把值写了
@@ -115,9 +113,9 @@ public class Setting : BaseUI
             // The marking pass runs after the new sect is added, so it also marks sect 100.
             foreach (KeyValuePair<int, Gangs> kv in Singleton<GlobalDataMgr>.Instance.gangs)
             {
-                   Gangs roleIn = kv.Value;
+                   Gangs gang = kv.Value;
                    // 所有门派设置已灭绝状态
-                   roleIn.isDead = true;
+                   gang.isDead = true;
             }
         }
 		transform.Find("chengjiu").gameObject.SetActive(false);

@@ -37,7 +37,7 @@ public class StorehouseManager : BaseUI
         var detailPanel = transform.Find("DetailPannel");
         // Must be set before RefreshItem, whose clearSelect reads DetailPannel.
         DetailPannel = detailPanel;
-        var btnc = detailPanel.Find("buy");
+        var buyBtn = detailPanel.Find("buy");
         // Default tip; the market branch overwrites it.
         detailPanel.Find("tips").GetComponent<Text>().text="小提示：赠予装备或丹药，都能增加忠诚度";
         if (type == 3)
@@ -50,9 +50,9 @@ public class StorehouseManager : BaseUI
 
             tabPanel.Find("store").gameObject.SetActive(true);
 
-            btnc.gameObject.SetActive(true);
-            btnc.Find("Text").GetComponent<Text>().text = "  免费获得";
-            btnc.Find("Image").gameObject.SetActive(true);
+            buyBtn.gameObject.SetActive(true);
+            buyBtn.Find("Text").GetComponent<Text>().text = "  免费获得";
+            buyBtn.Find("Image").gameObject.SetActive(true);
             detailPanel.Find("tips").GetComponent<Text>().text="小提示：仙市每"+Singleton<GlobalDataMgr>.Instance.storeReload+"年刷新一次，刷新时信息栏会通知";
 
             RefreshItem();
@@ -67,7 +67,7 @@ public class StorehouseManager : BaseUI
 
             tabPanel.Find("store").gameObject.SetActive(false);
 
-            btnc.gameObject.SetActive(false);
+            buyBtn.gameObject.SetActive(false);
             Dictionary<string, int> dics;
             dics = new Dictionary<string, int>();
             // The equipped item shows as one entry with count 1; RefreshItem must be able to
@@ -90,9 +90,9 @@ public class StorehouseManager : BaseUI
             tabPanel.Find("equip").GetComponent<Button>().interactable = true;
             tabPanel.Find("other").GetComponent<Button>().interactable = true;
 
-            btnc.gameObject.SetActive(true);
-            btnc.Find("Text").GetComponent<Text>().text = "赠予";
-            btnc.Find("Image").gameObject.SetActive(false );
+            buyBtn.gameObject.SetActive(true);
+            buyBtn.Find("Text").GetComponent<Text>().text = "赠予";
+            buyBtn.Find("Image").gameObject.SetActive(false );
             
             RefreshItem();
         }
@@ -155,44 +155,44 @@ public class StorehouseManager : BaseUI
 
         var pannel = transform.Find("ItemList").Find("Panel").Find("List");
 
-        foreach (var l in dics)
+        foreach (var entry in dics)
         {
-            Item k = null;
+            Item item = null;
             // Manuals and traits have no asset; a key like "秘籍-X" builds a temporary item for
             // skill X. A key without '-' or naming no preloaded skill is logged and skipped
             // without using up a row.
-            if (l.Key.Contains("秘籍"))
+            if (entry.Key.Contains("秘籍"))
             {
                 try
                 {
-                    string skill = l.Key.Split('-')[1];
+                    string skill = entry.Key.Split('-')[1];
 
-                    k = ScriptableObject.CreateInstance<OtherItem>();
-                    k.Name = l.Key;
-                    k.name = l.Key;
-                    k.Description = "使用后学会" + skill + "，技能满了（6个）之后不可学习";
-                    k.ItemRarity = Singleton<GlobalStoreMgr>.Instance.preloadSkill[skill].ItemRarity;
-                    k.Type = ItemTypes.SkillBook;
-                    ((OtherItem) k).Value = skill;
+                    item = ScriptableObject.CreateInstance<OtherItem>();
+                    item.Name = entry.Key;
+                    item.name = entry.Key;
+                    item.Description = "使用后学会" + skill + "，技能满了（6个）之后不可学习";
+                    item.ItemRarity = Singleton<GlobalStoreMgr>.Instance.preloadSkill[skill].ItemRarity;
+                    item.Type = ItemTypes.SkillBook;
+                    ((OtherItem) item).Value = skill;
                 }
                 catch (Exception e)
                 {
                     Debug.Log(e.ToString());
                     continue;
                 }
-            } else if (l.Key.Contains("兽血"))
+            } else if (entry.Key.Contains("兽血"))
             {
                 try
                 {
-                    string feature = l.Key.Split('-')[1];
+                    string feature = entry.Key.Split('-')[1];
 
-                    k = ScriptableObject.CreateInstance<OtherItem>();
-                    k.Name = l.Key;
-                    k.name = l.Key;
-                    k.Description = "使用后获得" + feature + "特性，特性满三个时随机替换其中一个";
-                    k.ItemRarity = Singleton<GlobalStoreMgr>.Instance.preloadFeature[feature].ItemRarity;
-                    k.Type = ItemTypes.Feature;
-                    ((OtherItem) k).Value = feature;
+                    item = ScriptableObject.CreateInstance<OtherItem>();
+                    item.Name = entry.Key;
+                    item.name = entry.Key;
+                    item.Description = "使用后获得" + feature + "特性，特性满三个时随机替换其中一个";
+                    item.ItemRarity = Singleton<GlobalStoreMgr>.Instance.preloadFeature[feature].ItemRarity;
+                    item.Type = ItemTypes.Feature;
+                    ((OtherItem) item).Value = feature;
                 }
                 catch (Exception e)
                 {
@@ -204,7 +204,7 @@ public class StorehouseManager : BaseUI
             {
                 // Any other key must exist in preloadDic; a missing one throws and stops the rest
                 // of the refresh.
-                k = Singleton<GlobalStoreMgr>.Instance.preloadDic[l.Key];
+                item = Singleton<GlobalStoreMgr>.Instance.preloadDic[entry.Key];
             }
 
             // The List panel must hold at least as many children as there are entries, or GetChild
@@ -214,11 +214,11 @@ public class StorehouseManager : BaseUI
             ItemRow row = box.GetComponent<ItemRow>();
             row.gameObject.transform.SetParent(itemList.transform);
 
-            row.item = k;
-            row.itemName.text = k.Name;
+            row.item = item;
+            row.itemName.text = item.Name;
             // levelColor is indexed by rarity, so every rarity must be a valid index.
-            row.itemName.color = Singleton<GlobalDataMgr>.Instance.levelColor[k.ItemRarity];
-            row.num.text = l.Value.ToString();
+            row.itemName.color = Singleton<GlobalDataMgr>.Instance.levelColor[item.ItemRarity];
+            row.num.text = entry.Value.ToString();
             i++;
         }
     }
@@ -274,7 +274,7 @@ public class StorehouseManager : BaseUI
             // add 3 skill manuals of a randomly rolled rarity
             for (int j = 0; j < 3; j++)
             {
-                List<string> temp = new List<string>();
+                List<string> candidates = new List<string>();
                 // Integer Range excludes 100, so 1-99: rarity 5 on 1-4 (4/99), 4 on 5-11 (7/99), 3
                 // on 12-31 (20/99), else 2 (68/99).
                 int lvlRan = UnityEngine.Random.Range(1, 100);
@@ -292,20 +292,20 @@ public class StorehouseManager : BaseUI
                     // 3
                     selectedLevel = 3;
                 }
-                foreach (var VARIABLE in Singleton<GlobalStoreMgr>.Instance.preloadSkill)
+                foreach (var pair in Singleton<GlobalStoreMgr>.Instance.preloadSkill)
                 {
                     // Skips special skills and manuals already stocked, so the three manuals
                     // differ.
-                    if (!specialSkill.Contains(VARIABLE.Key) &&
-                        !Singleton<GlobalStoreMgr>.Instance.ItemList.Keys.Contains("秘籍-" + VARIABLE.Value.name) &&
-                        VARIABLE.Value.ItemRarity == selectedLevel)
+                    if (!specialSkill.Contains(pair.Key) &&
+                        !Singleton<GlobalStoreMgr>.Instance.ItemList.Keys.Contains("秘籍-" + pair.Value.name) &&
+                        pair.Value.ItemRarity == selectedLevel)
                     {
-                        temp.Add(VARIABLE.Value.name);
+                        candidates.Add(pair.Value.name);
                     }
                 }
-                // At least one eligible skill must exist at the rolled rarity; an empty temp makes
+                // At least one eligible skill must exist at the rolled rarity; an empty candidates makes
                 // this index throw.
-                Singleton<GlobalStoreMgr>.Instance.ItemList.Add("秘籍-"+temp[UnityEngine.Random.Range(0,temp.Count)],1);
+                Singleton<GlobalStoreMgr>.Instance.ItemList.Add("秘籍-"+candidates[UnityEngine.Random.Range(0,candidates.Count)],1);
             }
         }
     }
@@ -435,15 +435,15 @@ public class StorehouseManager : BaseUI
 
                         break;
                     case ItemTypes.Feature:
-                        string featureList = ((OtherItem) choosedItem).Value;
+                        string feature = ((OtherItem) choosedItem).Value;
 
                         // Outside any try, so an unknown trait throws out of the callback before
                         // loyalty or removal.
                         FeatureBase feb =
-                            Singleton<GlobalStoreMgr>.Instance.preloadFeature[featureList];
+                            Singleton<GlobalStoreMgr>.Instance.preloadFeature[feature];
                         string featureName =
                             Singleton<GlobalDataMgr>.Instance.renderString(feb.name, feb.ItemRarity);
-                        if (r.teXing.Contains(featureList))
+                        if (r.teXing.Contains(feature))
                         {
                             Singleton<GlobalUiMgr>.Instance.tipJs.showAlert("【" + r.name + "】 已拥有【" +
                                                                             featureName + "】特性");
@@ -453,11 +453,11 @@ public class StorehouseManager : BaseUI
                         // Up to three traits; a fourth replaces a random one, any of indices 0-2.
                         if (r.teXing.Count < 3)
                         {
-                            r.teXing.Add(featureList);
+                            r.teXing.Add(feature);
                         }
                         else
                         {
-                            r.teXing[Random.Range(0, r.teXing.Count)] = featureList;
+                            r.teXing[Random.Range(0, r.teXing.Count)] = feature;
                         }
 
                         string info2 = "【" + r.name + "】 获得了【" +

@@ -42,10 +42,10 @@ public class Tips : MonoBehaviour
         transform.Find("input").Find("InputField").Find("Placeholder").GetComponent<Text>().text = des;
     }
     public void clickInput(){
-        var text = transform.Find("input").Find("InputField").GetComponent<InputField>();
+        var inputField = transform.Find("input").Find("InputField").GetComponent<InputField>();
         // Empty text or no callback leaves the popup open.
-        if(text.text == "" || inputCall == null) return;
-        inputCall(text.text);
+        if(inputField.text == "" || inputCall == null) return;
+        inputCall(inputField.text);
         // Closes the whole popup root, not only the input panel.
         gameObject.SetActive(false);
     }

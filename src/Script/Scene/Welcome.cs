@@ -106,31 +106,31 @@ namespace Script.Scene
                 newGang.comeFrom = newGang.name;
                 Singleton<GlobalDataMgr>.Instance.gangs.Add(newGang.id, newGang);
 
-                Role son = new Role();
-                son.initData();
+                Role leader = new Role();
+                leader.initData();
                 // Leader role ids match their sect ids, 1 to 8. Only the player's sect leader gets
                 // Relate 100.
-                son.id = i + 1;
-                if(son.id == 1)
+                leader.id = i + 1;
+                if(leader.id == 1)
                 {
-                    son.Relate = 100;
+                    leader.Relate = 100;
                 }
-                newGang.join(son);
-                newGang.master = son.id;
-                newGang.renMing(son,9);
-                Singleton<GlobalDataMgr>.Instance.roleIndex.Add(son.id, son);
+                newGang.join(leader);
+                newGang.master = leader.id;
+                newGang.renMing(leader,9);
+                Singleton<GlobalDataMgr>.Instance.roleIndex.Add(leader.id, leader);
             }
             // Only the display name changes; comeFrom still holds the origin name.
             Gangs defGang = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID];
             defGang.name = name;
 
-            Gangs newNanRenGang = new Gangs();
-            newNanRenGang.pupils = new List<int>();
+            Gangs sanXiuGang = new Gangs();
+            sanXiuGang.pupils = new List<int>();
             // Sect 0 is the rogue cultivators. Sect -1 also takes the player's name and receives
             // infants from events.
-            newNanRenGang.id = 0;
-            newNanRenGang.name = "散修";
-            Singleton<GlobalDataMgr>.Instance.gangs.Add(newNanRenGang.id, newNanRenGang);
+            sanXiuGang.id = 0;
+            sanXiuGang.name = "散修";
+            Singleton<GlobalDataMgr>.Instance.gangs.Add(sanXiuGang.id, sanXiuGang);
 
 
             Gangs newGangs = new Gangs();
@@ -153,13 +153,13 @@ namespace Script.Scene
                 me.tiZhi = 70;
                 me.wuXing = me.xingYun = me.qili = 70;
                 me.teXing = new List<string>();
-                string[] str1 = new string[] { "嗜血", "天纵之才", "狂暴", "快男" };
+                string[] teXingPool1 = new string[] { "嗜血", "天纵之才", "狂暴", "快男" };
                 // The int Random.Range excludes its upper bound, so every entry can be drawn.
-                me.teXing.Add(str1[UnityEngine.Random.Range(0, str1.Length)]);
-                string[] str2 = new string[] { "倾国倾城","勇武", "反击大师" };
-                me.teXing.Add(str2[UnityEngine.Random.Range(0, str2.Length)]);
-                string[] str3 = new string[] { "快速启动", "持久", "暗杀者" };
-                me.teXing.Add(str3[UnityEngine.Random.Range(0, str3.Length)]);
+                me.teXing.Add(teXingPool1[UnityEngine.Random.Range(0, teXingPool1.Length)]);
+                string[] teXingPool2 = new string[] { "倾国倾城","勇武", "反击大师" };
+                me.teXing.Add(teXingPool2[UnityEngine.Random.Range(0, teXingPool2.Length)]);
+                string[] teXingPool3 = new string[] { "快速启动", "持久", "暗杀者" };
+                me.teXing.Add(teXingPool3[UnityEngine.Random.Range(0, teXingPool3.Length)]);
                 me.skills = new List<string>();
                 me.skills.Add("连射箭");
                 Singleton<GlobalDataMgr>.Instance.setRoleId(me);
