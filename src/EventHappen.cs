@@ -62,7 +62,7 @@ public class EventHappen{
 			g1.mengyou = g2.id;
 			g2.mengyou = g1.id;
 			string desc = "<" + g1.name + ">与<" + g2.name + "> 结为同盟，互不侵犯";
-			Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 		}else{
 			if(g1.mengyou != g2.id){
 				//2 发生战斗  20人以下不打
@@ -90,7 +90,7 @@ public class EventHappen{
 					Singleton<GlobalDataMgr>.Instance.roleIndex[rid].dead();
 				}
 				string desc = "<" + g1.name + ">与<" + g2.name + "> 爆发大规模战斗，战死" + deads.Count + "人";
-				Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 			}
 		}
 	}
@@ -120,7 +120,7 @@ public class EventHappen{
 		}
 		int fAdd = -5;
 		string desc = "世界资源紧张，各派之间关系下降 " + fAdd;
-		Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+		Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 		foreach( KeyValuePair<int, Gangs> kv in Singleton<GlobalDataMgr>.Instance.gangs){
 			Gangs g = kv.Value;
 			if(g.id > 1){
@@ -155,7 +155,7 @@ public class EventHappen{
 				Singleton<GlobalDataMgr>.Instance.roleIndex[rid].Relate += rval;
 			}
 			string desc = "<" + g.name + "> 对内蛊惑弟子，导致该门派弟子对本门好感度下降" + rval;
-			Singleton<GlobalUiMgr>.Instance.showEvent(2, desc);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, desc);
 			break;
 		}
 	}
@@ -190,7 +190,7 @@ public class EventHappen{
 				int rval = -10;
 				g2.changeWaiJiao(rval);
 				string desc = "<" + g.name + ">挑拨离间，导致<" + g2.name + ">与本派关系下降" + rval;
-				Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 				break;
 			}
 			break;
@@ -232,17 +232,17 @@ public class EventHappen{
 			case 3:
 				string desc = "<" + g.name + ">送来了灵石" + a;
 				Singleton<GlobalDataMgr>.Instance.commonInt["lingShi"] += a;
-				Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 				break;
 			case 4:
 				desc = "<" + g.name + ">送来了草药" + a;
 				Singleton<GlobalDataMgr>.Instance.commonInt["caoYao"] += a;
-				Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 				break;
 			case 5:
 				desc = "<" + g.name + ">送来了兽丹" + a;
 				Singleton<GlobalDataMgr>.Instance.commonInt["caiLiao"] += a;
-				Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 				break;
 			case 6:
 				int pi = UnityEngine.Random.Range(1, 4);
@@ -251,7 +251,7 @@ public class EventHappen{
 
 				Singleton<GlobalStoreMgr>.Instance.AddItem(flist[fi]);
 				desc = "<" + g.name + ">送来了丹药 "+ flist[fi];
-				Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 				break;
 			case 7:
 				pi = UnityEngine.Random.Range(1, 4);
@@ -259,7 +259,7 @@ public class EventHappen{
 				fi =UnityEngine.Random.Range(0, flist.Length);
 				Singleton<GlobalStoreMgr>.Instance.AddItem(flist[fi], 2);
 				desc = "<" + g.name + ">送来了法宝 "+ flist[fi];
-				Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 				break;
 			}
         }
@@ -280,7 +280,7 @@ public class EventHappen{
 				continue;
 			}
 			//本门弟子忠诚过低离开门派
-			if(r.SuoShu == 1){
+			if(r.SuoShu == Gangs.OUR_GANG_ID){
 				// Only pupils below -20 loyalty can leave, and only on a 29 of 99 roll. Any
 				// departure ends the whole scan, so at most one happens per call.
 				if(r.Relate >= -20 || UnityEngine.Random.Range(1, 100) >= 30){
@@ -288,7 +288,7 @@ public class EventHappen{
 				}
 				Singleton<GlobalDataMgr>.Instance.gangs[r.SuoShu].quit(r);
 				string desc = "【" + r.name + "】与现任掌门不合，离开门派，成为一名散修";
-				Singleton<GlobalUiMgr>.Instance.showEvent(2, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, desc);
 				return;
 			}
 			//散修加入其他门派
@@ -308,7 +308,7 @@ public class EventHappen{
 				int fAdd = -10;
 				g.changeWaiJiao(fAdd);
 				string desc = "【" + r.name + "】加入新门派<" + g.name + ">，并诽谤本门，导致该门派对本门友好度下降" + fAdd;
-				Singleton<GlobalUiMgr>.Instance.showEvent(2, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, desc);
 				return;
 			}
 			if(r.SuoShu >= 0 && UnityEngine.Random.Range(1, 100) < 10){
@@ -346,7 +346,7 @@ public class EventHappen{
 			Singleton<GlobalDataMgr>.Instance.roleIndex[rid].dead();
 		}
 		string desc = "鬼王宗与<" + g.name + "> 爆发大规模战斗，同化了" + deads.Count + "人";
-		Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+		Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 	}
 
 	/**
@@ -361,10 +361,10 @@ public class EventHappen{
 			return;
 		}
 		string desc = "<" + g.name + "> 对本门发动突袭";
-		Singleton<GlobalUiMgr>.Instance.showEvent(2, desc);
+		Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, desc);
 		List<Dictionary<string, string>> logs = new List<Dictionary<string, string>>();
 		int ei = 0;
-		Gangs our = Singleton<GlobalDataMgr>.Instance.gangs[1];
+		Gangs our = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID];
 		int pi = 0;
 		// pi and ei change only here on a skip or inside the fight callback. The loop therefore
 		// relies on fight invoking the callback before it returns. If it does not, the same
@@ -403,7 +403,7 @@ public class EventHappen{
 		// battle record is stored.
 		if(logs.Count <= 0){
 			desc = "并未发生战斗";
-			Singleton<GlobalUiMgr>.Instance.showEvent(0, desc);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, desc);
 			return;
 		}
 		// The count is read before Add, so logId is the index of the entry added next. The UI
@@ -411,7 +411,7 @@ public class EventHappen{
 		int logId = Singleton<GlobalBattleMgr>.Instance.tuxiHistoryLog.Count;
 		Singleton<GlobalBattleMgr>.Instance.tuxiHistoryLog.Add(logs);
 		desc = "fight-2-" + logId;
-		Singleton<GlobalUiMgr>.Instance.showEvent(99, desc);
+		Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_FIGHT, desc);
 	}
 
 	/**
@@ -427,7 +427,7 @@ public class EventHappen{
 			return;
 		}
 		// Raids only happen while the player sect has more than 5 pupils.
-		if(Singleton<GlobalDataMgr>.Instance.gangs[1].pupils.Count > 5){
+		if(Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].pupils.Count > 5){
 			Gangs g = null;
 			foreach(KeyValuePair<int, Gangs> kv in Singleton<GlobalDataMgr>.Instance.gangs){
 				// Range(1,100) gives 1 to 99, so ">= 70" passes 30 of 99 values. The first sect
@@ -468,32 +468,32 @@ public class EventHappen{
 			return;
 		}
 		Role yingZhan = null;
-		List<Role> ours = Singleton<GlobalDataMgr>.Instance.gangs[1].getZhanShi(1, 0.6f);
+		List<Role> ours = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].getZhanShi(1, 0.6f);
 		if(ours.Count != 0){
 			yingZhan = ours[0];
 		}
 		// The raiding sect is taken from the enemy's SuoShu, not from the loop variable.
 		Gangs g = Singleton<GlobalDataMgr>.Instance.gangs[enemy.SuoShu];
 		string desc = "<" + g.name + "> 对我方领地进行掠夺";
-		Singleton<GlobalUiMgr>.Instance.showEvent(0, desc);
+		Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, desc);
 		if(yingZhan == null){
 			desc = "无人应战";
-			Singleton<GlobalUiMgr>.Instance.showEvent(0, desc);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, desc);
 			return;
 		}
 		Dictionary<string, int> param = new Dictionary<string, int>();
 		param["player"] = yingZhan.id;
 		param["enemy"] = enemy.id;
 		param["showDetail"] = 0;
-		param["type"] = 2;
+		param["type"] = BattleSystemQuick.BATTALE_TYPE_NORMAL;
 		// The result is handled inside the callback, so the outcome event and any plunder follow
 		// the fight.
 		Singleton<GlobalUiMgr>.Instance.battleJs.fight(param, new BattleSystemQuick.FightResult((Dictionary<string, string> data) => {
 			desc = "fight-1-" + data["logId"];
-			Singleton<GlobalUiMgr>.Instance.showEvent(99, desc);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_FIGHT, desc);
 			if(data["win"] == "1"){
 				desc = "本门弟子【" + yingZhan.name + "】击退来犯敌人";
-				Singleton<GlobalUiMgr>.Instance.showEvent(3, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, desc);
 				return;
 			}
 			zhanBai(yingZhan);
@@ -527,7 +527,7 @@ public class EventHappen{
 			Singleton<GlobalDataMgr>.Instance.RedMoney(val);
 			if(val > 0){
 				string desc = "灵石 -" + val;
-				Singleton<GlobalUiMgr>.Instance.showEvent(2, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, desc);
 			}
 			break;
 		case 4:
@@ -538,7 +538,7 @@ public class EventHappen{
 			Singleton<GlobalDataMgr>.Instance.commonInt["caoYao"] -= val;
 			if(val > 0){
 				string desc = "草药 -" + val;
-				Singleton<GlobalUiMgr>.Instance.showEvent(2, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, desc);
 			}
 			break;
 		case 5:
@@ -549,7 +549,7 @@ public class EventHappen{
 			Singleton<GlobalDataMgr>.Instance.commonInt["caiLiao"] -= val;
 			if(val > 0){
 				string desc = "兽丹 -" + val;
-				Singleton<GlobalUiMgr>.Instance.showEvent(2, desc);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, desc);
 			}
 			break;
 		}
@@ -559,7 +559,7 @@ public class EventHappen{
 	 * 门派内部新世代
 	 */
 	private void shengYu(){
-		Gangs gang = Singleton<GlobalDataMgr>.Instance.gangs[1];
+		Gangs gang = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID];
 		int a = UnityEngine.Random.Range(0, 100);
 		//弟子过多禁止繁衍孩子
 		if(a < 80 || gang.pupils.Count >= 30){
@@ -570,11 +570,11 @@ public class EventHappen{
 		Role mother = null;
 		foreach(int rid in gang.pupils){
 			Role r1 = Singleton<GlobalDataMgr>.Instance.roleIndex[rid];
-			if(r1.SuoShu != 1 || r1.spouse <= 0){
+			if(r1.SuoShu != Gangs.OUR_GANG_ID || r1.spouse <= 0){
 				continue;
 			}
 			Role r2 = Singleton<GlobalDataMgr>.Instance.getRole(r1.spouse);
-			if(r2 == null || r2.SuoShu != 1){
+			if(r2 == null || r2.SuoShu != Gangs.OUR_GANG_ID){
 				continue;
 			}
 			// Only a partner with gender other than 0 is taken as father, which keeps father and
@@ -633,7 +633,7 @@ public class EventHappen{
 		// The newborn joins the sect keyed -1, not the player sect.
 		Singleton<GlobalDataMgr>.Instance.gangs[-1].join(r);
 		string desc = "【" + father.name + "】与【" + mother.name + "】生下了孩子【" + r.name +"】";
-		Singleton<GlobalUiMgr>.Instance.showEvent(3, desc);
+		Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, desc);
  	}
 
 	/**
@@ -657,7 +657,7 @@ public class EventHappen{
 			int rr = 3;
 			g.changeWaiJiao(rr);
 			string desc = "<" + g.name + "> 希望与本门进一步改善关系，友好度提升 " + rr;
-			Singleton<GlobalUiMgr>.Instance.showEvent(4, desc);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, desc);
 			break;
 		}
 	}
@@ -698,7 +698,7 @@ public class EventHappen{
 			//开始拉取范围内的角色。进行随机
 			Role r = kv.Value;
 			roleEvent(r);
-			if(r.SuoShu == 1){
+			if(r.SuoShu == Gangs.OUR_GANG_ID){
 				ourRoleEvent(r);
 			}
 			sum ++;
@@ -756,7 +756,7 @@ public class EventHappen{
 			// Each surviving non-monster rival sect under 35 pupils gains one new recruit. The
 			// player sect is never recruited here.
 			if(kv.Value.isDead == false && kv.Value.id != Gangs.MONSTER_NEST_ID){
-				if(kv.Value.pupils.Count >= 35 && kv.Key != 1){
+				if(kv.Value.pupils.Count >= 35 && kv.Key != Gangs.OUR_GANG_ID){
 					continue;
 				}
 				if(kv.Key > 1){
@@ -816,9 +816,9 @@ public class EventHappen{
 			r.friends.Add(r0.id);
 			r0.friends.Add(r.id);
 			//好友事件级别设低
-			if(r.SuoShu == 1 || r0.SuoShu == 1){
+			if(r.SuoShu == Gangs.OUR_GANG_ID || r0.SuoShu == Gangs.OUR_GANG_ID){
 				string s = "【" + r.name +"】与【" + r0.name + "】相谈甚欢，成为好友";
-				Singleton<GlobalUiMgr>.Instance.showEvent(3, s);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, s);
 			}
 			return;
 		}
@@ -862,9 +862,9 @@ public class EventHappen{
 			}
 			r.enemies.Add(r0.id);
 			r0.enemies.Add(r.id);
-			if(r.SuoShu == 1 || r0.SuoShu == 1){
+			if(r.SuoShu == Gangs.OUR_GANG_ID || r0.SuoShu == Gangs.OUR_GANG_ID){
 				string s = "【" + r.name +"】与【" + r0.name + "】在历练中为战利起争执，结下梁子";
-				Singleton<GlobalUiMgr>.Instance.showEvent(0, s);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, s);
 			}
 			return;
 		}
@@ -872,7 +872,7 @@ public class EventHappen{
 		if(r.SuoShu >= 0 && UnityEngine.Random.Range(0, 1000) <30){
 			// Player pupils who already hold an equip get nothing. Other roles may still trigger
 			// the event, but an existing equip is kept.
-			if(r.equip != null && r.SuoShu == 1){
+			if(r.equip != null && r.SuoShu == Gangs.OUR_GANG_ID){
 				return;
 			}
 			// The artifact tier is grade/6, so grades 0 to 5 use tier 0.
@@ -881,9 +881,9 @@ public class EventHappen{
 			if(string.IsNullOrEmpty(r.equip)){
 				r.equip = flist[fi];
 			}
-			if(r.SuoShu == 1){
+			if(r.SuoShu == Gangs.OUR_GANG_ID){
 				string s = "【" + r.name + "】 探索遗迹发现法宝 "+ r.equip;
-				Singleton<GlobalUiMgr>.Instance.showEvent(3, s);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, s);
 			}
 			return;
 		}
@@ -904,7 +904,7 @@ public class EventHappen{
 		if(r.lingqi > 1000 && UnityEngine.Random.Range(0, 1000) < weight){
 			r.lingqi = 0;
 			string s = "【" + r.name + "】 在闭关时受心魔反噬，灵气透支掏空";
-			Singleton<GlobalUiMgr>.Instance.showEvent(2, s);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, s);
 			return;
 		}
         //欧皇突破率增加
@@ -912,7 +912,7 @@ public class EventHappen{
 		weight += r.getCommontValue("欧皇血统");
 		if(UnityEngine.Random.Range(0, 1000) < weight){
 			string s = "【" + r.name + "】 在闭关时突然顿悟,突破率提升";
-			Singleton<GlobalUiMgr>.Instance.showEvent(3, s);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, s);
 			r.addTupo(10);
 			return;
 		}
@@ -922,7 +922,7 @@ public class EventHappen{
 				Role temRole = Singleton<GlobalDataMgr>.Instance.getRole(temId);
 				if(temRole != null && (temRole.grade - r.grade) >= -1){
 					string s = "【" + r.name + "】受到仇人【" + temRole.name + "】偷袭，拼命杀出包围";
-					Singleton<GlobalUiMgr>.Instance.showEvent(0, s);
+					Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, s);
 					//并且大败
 					r.zhanBai();
 					break;
@@ -944,13 +944,13 @@ public class EventHappen{
 			}
 			r.lingqi += t;
 			string s = "【" + r.name + "】在双修后灵气大增";
-			Singleton<GlobalUiMgr>.Instance.showEvent(3, s);
+			Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, s);
 			// Pupils with work 9 neither spread discord nor are affected by it. Each other pupil
 			// is hit with 20% chance.
 			return;
 		}else if(r.teXing.Contains("二五仔") && r.work != 9 && UnityEngine.Random.Range(0, 1000) < 100){
 			//二五仔蛊惑其他弟子降低忠诚度
-			foreach(int rid in Singleton<GlobalDataMgr>.Instance.gangs[1].pupils){
+			foreach(int rid in Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].pupils){
 				Role r2 = Singleton<GlobalDataMgr>.Instance.roleIndex[rid];
 				if(r.id == r2.id || r.work == 9 || r2.work == 9){
 					continue;
@@ -960,7 +960,7 @@ public class EventHappen{
 				}
 				int t = 5;
 				string s = "【" + r2.name + "】受到蛊惑，忠诚度降低" + t;
-				Singleton<GlobalUiMgr>.Instance.showEvent(0, s);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, s);
 				r2.Relate -= 5;
 			}
 			return;
@@ -991,7 +991,7 @@ public class EventHappen{
 			}
 			if(hasDo){
 				string s = "【" + r.name + "】到处宣传本门福利，使其好友，徒弟，子女忠诚提升" + t;
-				Singleton<GlobalUiMgr>.Instance.showEvent(3, s);
+				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, s);
 			}
 			return;
 		}

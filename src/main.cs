@@ -513,7 +513,7 @@ public class main : MonoBehaviour
         if (year > 49 && year % 50 == 1)
         {
             //玩家宗派
-            Gangs player = Singleton<GlobalDataMgr>.Instance.gangs[1];
+            Gangs player = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID];
             int maxGrade = 0;
             Role role = new Role();
             foreach (var pid in player.pupils)
@@ -542,12 +542,12 @@ public class main : MonoBehaviour
         if (year % Singleton<GlobalDataMgr>.Instance.diziReload == 1)
         {
             string text = "有新的弟子申请入门";
-            Singleton<GlobalUiMgr>.Instance.showEvent(1, text);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, text);
         }
         if (year % Singleton<GlobalDataMgr>.Instance.storeReload == 1)
         {
             string text = "仙市物品更新了";
-            Singleton<GlobalUiMgr>.Instance.showEvent(1, text);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, text);
         }
         List<int> itemList = new List<int>();
         bool isBad = false;
@@ -564,11 +564,11 @@ public class main : MonoBehaviour
             if (role.age == 18 && role.SuoShu == -1)
             {
                 string text = "【" + role.name + "】 成年了";
-                Singleton<GlobalUiMgr>.Instance.showEvent(0, text);
-                Singleton<GlobalDataMgr>.Instance.gangs[1].join(role);
+                Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, text);
+                Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].join(role);
             }
 
-            if (role.SuoShu == 1)
+            if (role.SuoShu == Gangs.OUR_GANG_ID)
             {
                 //人族
                 if (role.age + 3 >= role.maxAge)
@@ -578,7 +578,7 @@ public class main : MonoBehaviour
                     if ((!role.autoXumin || !Singleton<GlobalUiMgr>.Instance.infoJs.ageDanUse(role ,true) ) && role.age != role.maxAge && role.age < role.maxAge)
                     {
                         string text = "【" + role.name + "】只剩" + (role.maxAge - role.age) + "年寿命";
-                        Singleton<GlobalUiMgr>.Instance.showEvent(1, text);
+                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NOTICE, text);
                     }    
                 }
 
@@ -598,7 +598,7 @@ public class main : MonoBehaviour
                     {
                         Singleton<GlobalDataMgr>.Instance.gangs[role.SuoShu].quit(role);
                         string text9 = "【" + role.name + "】对门派欠薪做法不满，选择离开";
-                        Singleton<GlobalUiMgr>.Instance.showEvent(2, text9);
+                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, text9);
                     }
                 }
                 int zhanli = role.getZhanLi();
@@ -615,9 +615,9 @@ public class main : MonoBehaviour
         // The payroll is reported under the previous year, because this runs at the start of the
         // new one.
         string text7 = "第"+(year - 1)+"年弟子俸禄支出 -" + sumMoney;
-        Singleton<GlobalUiMgr>.Instance.showEvent(0, text7);
+        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, text7);
         //播报
-        if (Singleton<GlobalDataMgr>.Instance.gangs[1].comeFrom == "器宗")
+        if (Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].comeFrom == "器宗")
         {
             caiLiao = (int)(caiLiao * 1.3);
         }
@@ -625,12 +625,12 @@ public class main : MonoBehaviour
         {
             Singleton<GlobalDataMgr>.Instance.commonInt["caiLiao"] += caiLiao;
             string text = "弟子在外除魔卫道，本年上缴兽丹 +" + caiLiao;
-            Singleton<GlobalUiMgr>.Instance.showEvent(0, text);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, text);
         }
         if (isBad)
         {
             string text = "门派入不敷出，弟子们开始抱怨";
-            Singleton<GlobalUiMgr>.Instance.showEvent(2, text);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, text);
         }
         // Deaths are processed after the loop because dead() may change roleIndex; the ContainsKey
         // check skips roles that were already removed.
@@ -669,7 +669,7 @@ public class main : MonoBehaviour
                         int add = -10;
                         gang.changeWaiJiao(add);
                         string text2 = "<" + gang.name + "> 与我派边境发生摩擦，关系降低" + add;
-                        Singleton<GlobalUiMgr>.Instance.showEvent(2, text2);
+                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, text2);
                         // This returns from the whole yearly method, so at most one border
                         // incident happens per cycle and later gangs do not get the age bonus.
                         return;
@@ -688,7 +688,7 @@ public class main : MonoBehaviour
         try
         {
             // The pupil count is always shown against a cap of 30.
-            textPupil.text = Singleton<GlobalDataMgr>.Instance.gangs[1].pupils.Count + "/30";
+            textPupil.text = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].pupils.Count + "/30";
             Dictionary<string, int> commonInt = Singleton<GlobalDataMgr>.Instance.commonInt;
             // Idle population is the total minus the workers assigned to the five job buildings.
             int work = commonInt["people"] - commonInt["yaoShan"] - commonInt["lingKuang"] - commonInt["fuMo"] - commonInt["danFang"] - commonInt["qiFang"];
@@ -753,7 +753,7 @@ public class main : MonoBehaviour
         {
             return;
         }
-        if (r.SuoShu == 1)
+        if (r.SuoShu == Gangs.OUR_GANG_ID)
         {
             int rate = 30;
             string[] buffName = new string[2]
@@ -768,13 +768,13 @@ public class main : MonoBehaviour
             {
                 //渡劫成功
                 string text = "【" + r.name + "】 轻松渡过雷劫";
-                Singleton<GlobalUiMgr>.Instance.showEvent(0, text);
+                Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, text);
             }
             else
             {
                 //渡劫失败
                 string text = "【" + r.name + "】 经历了雷劫";
-                Singleton<GlobalUiMgr>.Instance.showEvent(0, text);
+                Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, text);
                 r.zhanBai();
             }
         }
@@ -796,7 +796,7 @@ public class main : MonoBehaviour
         // example, at month 1200 that is 15 extra.
         int month = Singleton<GlobalDataMgr>.Instance.commonInt["month"];
         int gameMode = PlayerPrefs.GetInt("gameMode");
-        if (r.SuoShu == 1 || gameMode < 1)
+        if (r.SuoShu == Gangs.OUR_GANG_ID || gameMode < 1)
         {
             r.lingqi += r.getXiShou();
         }
@@ -812,7 +812,7 @@ public class main : MonoBehaviour
         {
             r.lingqi = 0;
             int add = 0;
-            if (r.SuoShu != 1 && gameMode > 0)
+            if (r.SuoShu != Gangs.OUR_GANG_ID && gameMode > 0)
             {
                 // Rival bonus is month/100 minus grade squared, floored at 0; for example, month
                 // 1000 at grade 3 gives 10 - 9 = 1.
@@ -832,10 +832,10 @@ public class main : MonoBehaviour
                 //突破失败
                 int bf = 2;
                 r.addTupo(bf);
-                if (r.SuoShu == 1)
+                if (r.SuoShu == Gangs.OUR_GANG_ID)
                 {
                     string text = "【" + r.name + "】 突破失败，下次突破率提升" + bf;
-                    Singleton<GlobalUiMgr>.Instance.showEvent(0, text);
+                    Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, text);
                 }
             }
         }
