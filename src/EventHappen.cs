@@ -74,15 +74,13 @@ public class EventHappen{
 				List<int> deads = new List<int>();
 				//抽取约10%弟子阵亡
 				foreach(int rid in g1.pupils){
-					int a2 = UnityEngine.Random.Range(0, 100);
 					// Range(0,100) <= 10 selects 11 of 100 values, so about 11% of each sect dies.
-					if(a2 <= 10){
+					if(UnityEngine.Random.Range(0, 100) <= 10){
 						deads.Add(rid);
 					}
 				}
 				foreach(int rid in g2.pupils){
-					int a2 = UnityEngine.Random.Range(0, 100);
-					if(a2 <= 10){
+					if(UnityEngine.Random.Range(0, 100) <= 10){
 						deads.Add(rid);
 					}
 				}
@@ -114,7 +112,7 @@ public class EventHappen{
 	 * @date 2019-10-16<br/>
 	 * @param year
 	 */
-	private void wordBeng(int year){
+	private void worldBeng(int year){
 		if(year % 200 != 188){
 			return;
 		}
@@ -733,7 +731,7 @@ public class EventHappen{
 			gangsJieMeng(year);
 			break;
 		case 9:
-			wordBeng(year);
+			worldBeng(year);
 			break;
 		case 10:
 			gangsFight(year);
@@ -961,7 +959,7 @@ public class EventHappen{
 				int t = 5;
 				string s = "【" + r2.name + "】受到蛊惑，忠诚度降低" + t;
 				Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, s);
-				r2.Relate -= 5;
+				r2.Relate -= t;
 			}
 			return;
 		}else if(r.Relate >= 80 && UnityEngine.Random.Range(0, 1000) < 50){

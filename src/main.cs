@@ -199,8 +199,8 @@ public class main : MonoBehaviour
         GameObject Menpai = loadPartView("Menpai");
         Singleton<GlobalUiMgr>.Instance.menpaiJs = Menpai.GetComponent<Menpai>();
 
-        GameObject Yindao = loadPartView("LianYin");
-        Singleton<GlobalUiMgr>.Instance.lianYinJs = Yindao.GetComponent<LianYin>();
+        GameObject lianYin = loadPartView("LianYin");
+        Singleton<GlobalUiMgr>.Instance.lianYinJs = lianYin.GetComponent<LianYin>();
         
         GameObject Pupil = loadPartView("pupils");
         Singleton<GlobalUiMgr>.Instance.pupilsJs = Pupil.GetComponent<Pupils>();
@@ -327,25 +327,24 @@ public class main : MonoBehaviour
                 // year 2, month 1.
                 int year = month / 12 + 1;
                 int m = month % 12 + 1;
-                string yearStr = year + "年";
-                date.text = "第" + yearStr + m + "月";
+                date.text = "第" + year + "年" + m + "月";
 
                 //建筑每月回manay 计算
                 Singleton<GlobalUiMgr>.Instance.buildJs.monthWork();
                 foreach (var d in Singleton<GlobalDataMgr>.Instance.roleIndex)
                 {
-                    Role d1 = d.Value;
+                    Role role = d.Value;
 
                     //修炼
-                    study(d1, 1);
+                    study(role, 1);
 
-                    leiJie(d1, m);
+                    leiJie(role, m);
                 }
                 // Month 1 marks a new year, and the yearly step runs with the year that has just
                 // begun.
                 if (m == 1)
                 {//过年操作
-                    oneMonth(year);
+                    oneYear(year);
                 }
                 eventHappen.eventYearMonth(year, m);
                 // The game autosaves once a year, in month 9.
@@ -391,7 +390,6 @@ public class main : MonoBehaviour
         }
         foreach (var c in clear)
         {
-            int reaction = events[c].finalEventId;
             events.Remove(c);
         }
     }
@@ -505,7 +503,7 @@ public class main : MonoBehaviour
     /// 每年的处理事项
     /// </summary>
     /// <param name="year"></param>
-    void oneMonth(int year)
+    void oneYear(int year)
     {
         destroyInfo(100);//清除记录
         
@@ -597,8 +595,7 @@ public class main : MonoBehaviour
                     if (role.Relate < -50 && role.work != 9)
                     {
                         Singleton<GlobalDataMgr>.Instance.gangs[role.SuoShu].quit(role);
-                        string text9 = "【" + role.name + "】对门派欠薪做法不满，选择离开";
-                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, text9);
+                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, "【" + role.name + "】对门派欠薪做法不满，选择离开");
                     }
                 }
                 int zhanli = role.getZhanLi();
@@ -614,8 +611,7 @@ public class main : MonoBehaviour
         }
         // The payroll is reported under the previous year, because this runs at the start of the
         // new one.
-        string text7 = "第"+(year - 1)+"年弟子俸禄支出 -" + sumMoney;
-        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, text7);
+        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, "第"+(year - 1)+"年弟子俸禄支出 -" + sumMoney);
         //播报
         if (Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].comeFrom == "器宗")
         {
@@ -668,8 +664,7 @@ public class main : MonoBehaviour
                     {
                         int add = -10;
                         gang.changeWaiJiao(add);
-                        string text2 = "<" + gang.name + "> 与我派边境发生摩擦，关系降低" + add;
-                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, text2);
+                        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, "<" + gang.name + "> 与我派边境发生摩擦，关系降低" + add);
                         // This returns from the whole yearly method, so at most one border
                         // incident happens per cycle and later gangs do not get the age bonus.
                         return;
