@@ -77,12 +77,12 @@ public class Gangs
             // 18. Only positive changes are scaled, and the cast truncates toward zero.
             double factor = 1.0;
             //无忧谷效果
-            if (Singleton<GlobalDataMgr>.Instance.gangs[1].comeFrom == "无忧谷")
+            if (Singleton<GlobalDataMgr>.Instance.gangs[OUR_GANG_ID].comeFrom == "无忧谷")
             {
                 factor += 0.50;
             }
             //检查掌门是否有交际花特性
-            Role zhangMen = Singleton<GlobalDataMgr>.Instance.gangs[1].getMasterRole();
+            Role zhangMen = Singleton<GlobalDataMgr>.Instance.gangs[OUR_GANG_ID].getMasterRole();
             if (zhangMen != null && zhangMen.teXing.Contains("交际花"))
             {
                 factor += 0.30;
@@ -160,7 +160,7 @@ public class Gangs
     {
         // The recruit cap of 30 applies only to gang id 1; other gangs, including the monster
         // nest, are never capped here.
-        if (id == 1 && pupils.Count >= 30)
+        if (id == OUR_GANG_ID && pupils.Count >= 30)
         {
             string message = "已达到招募上限";
             // A role whose suoShu is -1 has no gang to fall back to, so on rejection it becomes a
@@ -177,10 +177,10 @@ public class Gangs
         }
         r.SuoShu = id;
         r.work = 0;
-        if (id == 1)
+        if (id == OUR_GANG_ID)
         {
             string name = "【" + r.name + "】 成功加入本门";
-            Singleton<GlobalUiMgr>.Instance.showEvent(3, name, false);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, name, false);
         }
     }
 
@@ -263,7 +263,7 @@ public class Gangs
         if (r.work == 9)
         {
             //掌门卸任，只有本门有掌门继承人
-            int relateTemp = id == 1 ? Singleton<GlobalDataMgr>.Instance.commonInt["work8"] : 0;
+            int relateTemp = id == OUR_GANG_ID ? Singleton<GlobalDataMgr>.Instance.commonInt["work8"] : 0;
             Role inheritor = null;
             if (relateTemp > 0)
             {//有指定传承人
@@ -328,7 +328,7 @@ public class Gangs
         master = r.id;
         // The main gang's new master gains a flat 100 Relate; other gangs blend in the
         // predecessor's value.
-        if (id == 1)
+        if (id == OUR_GANG_ID)
         {//宗门掌门上任有额外的奖励
             r.Relate += 100;
         }
@@ -338,7 +338,7 @@ public class Gangs
         }
 
         string name = "<" + this.name + "> 新任掌门 【" + r.name + "】上任";
-        Singleton<GlobalUiMgr>.Instance.showEvent(4, name, false);
+        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, name, false);
     }
 
 

@@ -46,12 +46,12 @@ public class Menpai : BaseUI
         // At relations of 50 or more the player's sect (id 1) is listed as a second ally.
         if (gangs.waiJiao >= 50)
         {
-            mengYou += " " + GlobalDataMgr.Instance.gangs[1].name;
+            mengYou += " " + GlobalDataMgr.Instance.gangs[Gangs.OUR_GANG_ID].name;
         }
         transform.Find("mengyou").GetComponent<Text>().text = mengYou;
         Transform caozuo = transform.Find("caozuo");
         // The player's own sect gets no diplomacy or raid controls.
-        if (gangs.id == 1)
+        if (gangs.id == Gangs.OUR_GANG_ID)
         {
             caozuo.gameObject.SetActive(false);
         }
@@ -111,7 +111,7 @@ public class Menpai : BaseUI
         {
             gangs.changeWaiJiao(10);
             string addText = "<" + gangs.name + "> " + "与我派关系小幅提升";
-            GlobalUiMgr.Instance.showEvent(3, addText);
+            GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, addText);
         }
         else
         {
@@ -153,7 +153,7 @@ public class Menpai : BaseUI
                 temp["player"] = zhanshis[pIndex].id;
                 temp["enemy"] = zhanshi.id;
                 temp["showDetail"] = 0;
-                temp["type"] = 2;
+                temp["type"] = BattleSystemQuick.BATTALE_TYPE_NORMAL;
                 // The loop relies on this callback running before fight returns; otherwise pIndex
                 // and index never advance and the loop does not end.
                 GlobalUiMgr.Instance.battleJs.fight(temp, (Dictionary<string, string> data) => {
@@ -253,7 +253,7 @@ public class Menpai : BaseUI
                 eGangs.join(hero);
             }
             string temp = "【" + eGangs.name + "】从上界请下3名强力修士应对门派危机";
-            GlobalUiMgr.Instance.showEvent(2, temp);
+            GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, temp);
             gangs.backup200 = true;
         }
     }
@@ -262,7 +262,7 @@ public class Menpai : BaseUI
     {
         // Enemy reinforcement strength follows the player's strongest disciple; 21 is the top
         // grade used throughout.
-        Gangs pgangs = GlobalDataMgr.Instance.gangs[1];
+        Gangs pgangs = GlobalDataMgr.Instance.gangs[Gangs.OUR_GANG_ID];
         int gradeMax = 0;
         int gradeMin = 1;
         int gradeBoss = 21;
@@ -577,12 +577,12 @@ public class Menpai : BaseUI
             int repValue = -5;
             gangs.changeWaiJiao(repValue);
             string addText = "与<" + gangs.name + "> 关系降低 " + repValue;
-            GlobalUiMgr.Instance.showEvent(0, addText);
+            GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, addText);
             Dictionary<string, int> temp = new Dictionary<string, int>();
             temp["player"] = role.id;
             temp["enemy"] = enemy.id;
             temp["showDetail"] = 1;
-            temp["type"] = 2;
+            temp["type"] = BattleSystemQuick.BATTALE_TYPE_NORMAL;
             GlobalUiMgr.Instance.battleJs.fight(temp, (Dictionary<string, string> data) => {
                 if (data["win"] == "1")
                 {
@@ -591,7 +591,7 @@ public class Menpai : BaseUI
                 else
                 {
                     addText = "【" + role.name + "】战败";
-                    GlobalUiMgr.Instance.showEvent(0, addText);
+                    GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, addText);
                 }
             });
             GlobalUiMgr.Instance.pupilsJs.hide();
@@ -617,19 +617,19 @@ public class Menpai : BaseUI
             case 3:
                 addText = "掠夺到灵石 +" + val;
                 GlobalDataMgr.Instance.commonInt["lingShi"] += val;
-                GlobalUiMgr.Instance.showEvent(3, addText);
+                GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, addText);
                 break;
             case 4:
                 addText = "掠夺到草药 +" + val;
                 GlobalDataMgr.Instance.commonInt["caoYao"] += val;
-                GlobalUiMgr.Instance.showEvent(3, addText);
+                GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, addText);
                 break;
             case 5:
                 // Beast cores are worth a fifth of the base loot value.
                 val = val / 5;
                 addText = "掠夺到兽丹 +" + val;
                 GlobalDataMgr.Instance.commonInt["caiLiao"] += val;
-                GlobalUiMgr.Instance.showEvent(3, addText);
+                GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, addText);
                 break;
             case 6:
                 // Item tier is grade/5, capped at 4. At tier 4 a treasure drops back to tier 3
@@ -642,7 +642,7 @@ public class Menpai : BaseUI
                 string luoMaDanYao = GlobalDataMgr.Instance.renderString(luoMaDanYaoType, pIndex + 1);
                 GlobalStoreMgr.Instance.AddItem(luoMaDanYaoType, 1, 1);
                 addText = "掠夺到丹药 " + luoMaDanYao;
-                GlobalUiMgr.Instance.showEvent(3, addText);
+                GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, addText);
                 break;
             case 7:
                 int fIndex = enemy.grade / 5;
@@ -657,12 +657,12 @@ public class Menpai : BaseUI
                 string luoMaFaBao = GlobalDataMgr.Instance.renderString(luoMaFaBaoType, fIndex + 1);
                 GlobalStoreMgr.Instance.AddItem(luoMaFaBaoType, 2, 1);
                 addText = "掠夺到法宝 " + luoMaFaBao;
-                GlobalUiMgr.Instance.showEvent(3, addText);
+                GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, addText);
                 break;
             default:
                 addText = "掠夺到灵石 +" + val;
                 GlobalDataMgr.Instance.commonInt["lingShi"] += val;
-                GlobalUiMgr.Instance.showEvent(0, addText);
+                GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, addText);
                 break;
         }
     }

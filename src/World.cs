@@ -158,7 +158,7 @@ public class World : MonoBehaviour
             Dictionary<string, int> data = new Dictionary<string, int>();
             data["player"] = role.id;
             data["enemy"] = GlobalDataMgr.Instance.bossData.CurBossId;
-            data["type"] = 1;
+            data["type"] = BattleSystemQuick.BATTALE_TYPE_BOSS;
             data["showDetail"] = 1;
             GlobalUiMgr.Instance.battleJs.fight(data, (Dictionary<string, string> data) =>
             {
@@ -166,7 +166,7 @@ public class World : MonoBehaviour
                 if (data["win"] == "1")
                 {
                     addText = "【" + role.name + "】胜利,神兽离开了";
-                    GlobalUiMgr.Instance.showEvent(0, addText, false);
+                    GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, addText, false);
                     var index = GlobalDataMgr.Instance.bossData.CurBossId;
                     // Drops are read at the current level, before the level goes up, so the reward
                     // matches what the panel showed.
@@ -176,7 +176,7 @@ public class World : MonoBehaviour
                     {
                         GlobalStoreMgr.Instance.AddItem(draw2.item, draw2.amount);
                         addText = "获得了【" + draw2.item.Name + "】x " + draw2.amount;
-                        GlobalUiMgr.Instance.showEvent(3, addText, false);
+                        GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, addText, false);
                     }
                     // Each win raises the beast three levels, capped at 21: 18 becomes 21, and 20
                     // becomes 23, then 21.
@@ -195,7 +195,7 @@ public class World : MonoBehaviour
                 else
                 {
                     addText = "【" + role.name + "】战败";
-                    GlobalUiMgr.Instance.showEvent(0, addText, false);
+                    GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_NORMAL, addText, false);
                 }
             });
             GlobalUiMgr.Instance.pupilsJs.hide();
@@ -208,7 +208,7 @@ public class World : MonoBehaviour
         var data = Resources.Load<RoleData>("Scriptable/Role/Boss/马老师");
         role.load(data);
         GlobalDataMgr.Instance.setRoleId(role);
-        GlobalDataMgr.Instance.gangs[1].join(role);
+        GlobalDataMgr.Instance.gangs[Gangs.OUR_GANG_ID].join(role);
     }
     public void addRole2()
     {
@@ -221,7 +221,7 @@ public class World : MonoBehaviour
             var data = Resources.Load<RoleData>("Scriptable/Role/Boss/" + prefabName);
             role.load(data);
             GlobalDataMgr.Instance.setRoleId(role);
-            GlobalDataMgr.Instance.gangs[1].join(role);
+            GlobalDataMgr.Instance.gangs[Gangs.OUR_GANG_ID].join(role);
         }
     }
 
@@ -454,7 +454,7 @@ public class World : MonoBehaviour
                 data["player"] = pupils[attackSuccess].id;
                 data["enemy"] = enemy.id;
                 data["showDetail"] = 0;
-                data["type"] = 2;
+                data["type"] = BattleSystemQuick.BATTALE_TYPE_NORMAL;
                 GlobalUiMgr.Instance.battleJs.fight(data, (Dictionary<string, string> data) =>
                 {
                     if (data["win"] == "1")
@@ -475,7 +475,7 @@ public class World : MonoBehaviour
                             item2 = "兽血-" + item2;
                             GlobalStoreMgr.Instance.AddItem(item2, 4);
                             var t3 = "获得" + item2;
-                            GlobalUiMgr.Instance.showEvent(3, t3);
+                            GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, t3);
                         }
                         float pchp = float.Parse(data["pchp"]);
                         float pmhp = float.Parse(data["pmhp"]);

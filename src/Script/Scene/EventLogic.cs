@@ -16,7 +16,7 @@ namespace Script.Scene
             public void addEvent()
             {
                 // The event role is always drawn from sect 1, the player's sect.
-                Role ord = Singleton<GlobalDataMgr>.Instance.gangs[1].getRandomRole();
+                Role ord = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].getRandomRole();
                 Dictionary<int, WorldEventBase> tmpPreLoadEvent = Singleton<GlobalStoreMgr>.Instance.preloadEvent;
                 Dictionary<int, EventEntity> tmpEvents = Singleton<GlobalDataMgr>.Instance.events;
 
