@@ -179,8 +179,7 @@ public class Gangs
         r.work = 0;
         if (id == OUR_GANG_ID)
         {
-            string name = "【" + r.name + "】 成功加入本门";
-            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, name, false);
+            Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, "【" + r.name + "】 成功加入本门", false);
         }
     }
 
@@ -224,21 +223,21 @@ public class Gangs
         List<Role> rs = new List<Role>();
         // Sorting is by descending combat strength; ToDictionary keeps that insertion order for
         // enumeration here.
-        Dictionary<int, Role> pupilDict2 = pupilDict.OrderByDescending(o => o.Value.getZhanLi()).ToDictionary(p => p.Key, o => o.Value);
+        Dictionary<int, Role> sortedPupils = pupilDict.OrderByDescending(o => o.Value.getZhanLi()).ToDictionary(p => p.Key, o => o.Value);
         int countTemp = 0;
-        foreach (KeyValuePair<int, Role> role in pupilDict2)
+        foreach (KeyValuePair<int, Role> pair in sortedPupils)
         {
             if (countTemp >= range)
             {
                 break;
             }
             // Pupils below minStatus are skipped without using up one of the range slots.
-            if (role.Value.battleStatus < minStatus)
+            if (pair.Value.battleStatus < minStatus)
             {
                 continue;
             }
 
-            rs.Add(role.Value);
+            rs.Add(pair.Value);
             countTemp++;
         }
         return rs;
@@ -263,11 +262,11 @@ public class Gangs
         if (r.work == 9)
         {
             //掌门卸任，只有本门有掌门继承人
-            int relateTemp = id == OUR_GANG_ID ? Singleton<GlobalDataMgr>.Instance.commonInt["work8"] : 0;
+            int heirId = id == OUR_GANG_ID ? Singleton<GlobalDataMgr>.Instance.commonInt["work8"] : 0;
             Role inheritor = null;
-            if (relateTemp > 0)
+            if (heirId > 0)
             {//有指定传承人
-                inheritor = Singleton<GlobalDataMgr>.Instance.roleIndex[relateTemp];
+                inheritor = Singleton<GlobalDataMgr>.Instance.roleIndex[heirId];
             }
             else
             {//自动选择传承人
@@ -337,8 +336,7 @@ public class Gangs
             r.Relate = tempRelate + r.Relate / 2;
         }
 
-        string name = "<" + this.name + "> 新任掌门 【" + r.name + "】上任";
-        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, name, false);
+        Singleton<GlobalUiMgr>.Instance.showEvent(GlobalUiMgr.EVENT_UI_WORLD, "<" + this.name + "> 新任掌门 【" + r.name + "】上任", false);
     }
 
 
@@ -433,36 +431,36 @@ public class Gangs
             Singleton<GlobalDataMgr>.Instance.setRoleId(r);
             join(r);
         }
-        Role r2 = new Role();
-        r2.initData();
-        r2.suoShu = MONSTER_NEST_ID;
-        r2.grade = grade + 3;
-        if (r2.grade > Role.maxLv)
+        Role yaoWang = new Role();
+        yaoWang.initData();
+        yaoWang.suoShu = MONSTER_NEST_ID;
+        yaoWang.grade = grade + 3;
+        if (yaoWang.grade > Role.maxLv)
         {
-            r2.grade = Role.maxLv;
+            yaoWang.grade = Role.maxLv;
         }
-        r2.age = 0;
-        r2.maxAge = MONSTER_NEST_YEAR + 1; ;//防止衰老
-        r2.name = "妖王";
-        r2.relate = -100000000;
-        r2.learnSkills((int)Tools.WashPointType.teXing, (int)(leadSkillLv * 1.5));
-        r2.initZiZhi(40 + ziZhiBase, 120);
+        yaoWang.age = 0;
+        yaoWang.maxAge = MONSTER_NEST_YEAR + 1; ;//防止衰老
+        yaoWang.name = "妖王";
+        yaoWang.relate = -100000000;
+        yaoWang.learnSkills((int)Tools.WashPointType.teXing, (int)(leadSkillLv * 1.5));
+        yaoWang.initZiZhi(40 + ziZhiBase, 120);
         // Above challenge level 3 the boss's trait list is replaced outright with the main-type
         // trait, bypassing setTexing.
         if (challengeLv > 3)
         {
-            r2.teXing = new List<string> { monsterTypeTemp.mainType };
+            yaoWang.teXing = new List<string> { monsterTypeTemp.mainType };
         }
         else
         {
-            r2.setTexing(new List<string> { monsterTypeTemp.secType });
+            yaoWang.setTexing(new List<string> { monsterTypeTemp.secType });
         }
 
-        r2.equip = getRandomEquip(challengeLv);
-        r2.tuPo = -100;//不会突破
-        r2.xiShou = 0;
-        Singleton<GlobalDataMgr>.Instance.setRoleId(r2);
-        join(r2);
+        yaoWang.equip = getRandomEquip(challengeLv);
+        yaoWang.tuPo = -100;//不会突破
+        yaoWang.xiShou = 0;
+        Singleton<GlobalDataMgr>.Instance.setRoleId(yaoWang);
+        join(yaoWang);
     }
 
     private string getRandomEquip(int challengeLv)

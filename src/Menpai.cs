@@ -142,16 +142,16 @@ public class Menpai : BaseUI
             while (index < gangs.pupils.Count)
             {
                 if (pIndex >= zhanshis.Count) { break; }
-                Role zhanshi = GlobalDataMgr.Instance.roleIndex[gangs.pupils[index]];
+                Role enemy = GlobalDataMgr.Instance.roleIndex[gangs.pupils[index]];
                 // Enemy disciples under 40% battle status are skipped and fight no one.
-                if (zhanshi.battleStatus < 0.4)
+                if (enemy.battleStatus < 0.4)
                 {
                     index++;
                     continue;
                 }
                 Dictionary<string, int> temp = new Dictionary<string, int>();
                 temp["player"] = zhanshis[pIndex].id;
-                temp["enemy"] = zhanshi.id;
+                temp["enemy"] = enemy.id;
                 temp["showDetail"] = 0;
                 temp["type"] = BattleSystemQuick.BATTALE_TYPE_NORMAL;
                 // The loop relies on this callback running before fight returns; otherwise pIndex
@@ -159,7 +159,7 @@ public class Menpai : BaseUI
                 GlobalUiMgr.Instance.battleJs.fight(temp, (Dictionary<string, string> data) => {
                     if (data["win"] == "1")
                     {
-                        gainZiYuan(zhanshi);
+                        gainZiYuan(enemy);
                         if (float.Parse(data["pchp"]) / float.Parse(data["pmhp"]) < 0.5) { pIndex++; }
                         index++;
                     }
@@ -212,7 +212,7 @@ public class Menpai : BaseUI
             }
             // The threshold is one third of the average power of the living sects. The raided sect
             // still counts toward that average, so count is at least 1 while it is alive.
-            totalValue = (int)((double)totalValue / (double)count * 0.33);
+            totalValue = (int)((double)totalValue / count * 0.33);
             // Being marked dead only stops new disciples from joining; existing members stay.
             if (!eGangs.isDead && eGangs.getZhanLi(true) < totalValue)
             {
@@ -252,8 +252,7 @@ public class Menpai : BaseUI
                 GlobalDataMgr.Instance.setRoleId(hero);
                 eGangs.join(hero);
             }
-            string temp = "【" + eGangs.name + "】从上界请下3名强力修士应对门派危机";
-            GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, temp);
+            GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_WARRING, "【" + eGangs.name + "】从上界请下3名强力修士应对门派危机");
             gangs.backup200 = true;
         }
     }
@@ -559,8 +558,7 @@ public class Menpai : BaseUI
         List<Role> zhanshis = gangs.getZhanShi(1, 0.6f);
         if (zhanshis.Count < 1)
         {
-            string add0 = "对方太穷了，什么也拿不到";
-            GlobalUiMgr.Instance.tipJs.showAlert(add0);
+            GlobalUiMgr.Instance.tipJs.showAlert("对方太穷了，什么也拿不到");
             return;
         }
         Role enemy = zhanshis[0];
@@ -569,8 +567,7 @@ public class Menpai : BaseUI
             // relations drop.
             if (role.battleStatus < 0.6)
             {
-                string add1 = "【" + role.name + "】状态低于60%，不愿出战";
-                GlobalUiMgr.Instance.tipJs.showAlert(add1);
+                GlobalUiMgr.Instance.tipJs.showAlert("【" + role.name + "】状态低于60%，不愿出战");
                 return;
             }
             // The relation penalty applies before the fight, win or lose.

@@ -13,7 +13,7 @@ using Script.Model;
 public class World : MonoBehaviour
 {
     private Text jingjie;
-    private Text name;
+    private Text bossName;
     private Text status;
     private Text leftTime;
     private Text nestCount;
@@ -24,7 +24,7 @@ public class World : MonoBehaviour
     {
         var shenshou = transform.Find("shenshou");
         jingjie = shenshou.Find("jingjie").GetComponent<Text>();
-        name = shenshou.Find("name").Find("text").GetComponent<Text>();
+        bossName = shenshou.Find("name").Find("text").GetComponent<Text>();
         status = shenshou.Find("status").GetComponent<Text>();
         gain = shenshou.Find("gain").GetComponent<Text>();
         leftTime = shenshou.Find("leftTime").GetComponent<Text>();
@@ -70,12 +70,11 @@ public class World : MonoBehaviour
         try
         {
             //神兽
-            String str1 = "剩余时间：";
 
             if (GlobalDataMgr.Instance.bossData.defeated)
             {
                 jingjie.text = "";
-                name.text = "无";
+                bossName.text = "无";
                 status.text = "神兽已离开";
                 gain.text = "无";
                 challengeBtn.gameObject.SetActive(false);
@@ -86,7 +85,7 @@ public class World : MonoBehaviour
                 // The beast's level is stored per boss id, and that level sets both the realm text
                 // and the drops.
                 jingjie.GetComponent<Text>().text = boss.getJingJie(GlobalDataMgr.Instance.bossData.levels[GlobalDataMgr.Instance.bossData.CurBossId]);
-                name.text = boss.name;
+                bossName.text = boss.name;
                 // battleStatus is a fraction, e.g. 0.853 is shown as "85.3%".
                 status.text = "当前状态:" + (boss.battleStatus * 100).ToString("#0.0") + "%";
 
@@ -100,7 +99,7 @@ public class World : MonoBehaviour
                 challengeBtn.gameObject.SetActive(true);
             }
 
-            leftTime.text = str1 + getTime(GlobalDataMgr.Instance.bossData.leftTime);
+            leftTime.text = "剩余时间：" + getTime(GlobalDataMgr.Instance.bossData.leftTime);
             //剿灭妖兽
             nestCount.text = GlobalDataMgr.Instance.gangs[Gangs.MONSTER_NEST_ID].pupils.Count + "/20";
             nestTime.text = "剩余" + getTime(GlobalDataMgr.Instance.nestData.leftTime);
@@ -172,10 +171,10 @@ public class World : MonoBehaviour
                     // matches what the panel showed.
                     var drops = GlobalStoreMgr.Instance.preloadBoss[index].getDrops(GlobalDataMgr.Instance.bossData.levels[index]);
 
-                    foreach (DropInfo draw2 in drops)
+                    foreach (DropInfo drop in drops)
                     {
-                        GlobalStoreMgr.Instance.AddItem(draw2.item, draw2.amount);
-                        addText = "获得了【" + draw2.item.Name + "】x " + draw2.amount;
+                        GlobalStoreMgr.Instance.AddItem(drop.item, drop.amount);
+                        addText = "获得了【" + drop.item.Name + "】x " + drop.amount;
                         GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, addText, false);
                     }
                     // Each win raises the beast three levels, capped at 21: 18 becomes 21, and 20
@@ -236,19 +235,18 @@ public class World : MonoBehaviour
         role2.load(data);
         GlobalUiMgr.Instance.battleJs.testFight(role1, role2);
     }
-    public void testShenshou(string r)
+    public void testShenshou(string names)
     {
-        // r must hold two asset names separated by a comma; with fewer, ranks[1] throws.
-        var ranks = r.Split(',');
-        BattleLogic bl = new BattleLogic();
+        // names must hold two asset names separated by a comma; with fewer, bossNames[1] throws.
+        var bossNames = names.Split(',');
 
         Role role1 = new Role();
-        var data = Resources.Load<RoleData>("Scriptable/Role/Boss/" + ranks[0]);
+        var data = Resources.Load<RoleData>("Scriptable/Role/Boss/" + bossNames[0]);
         role1.load(data);
         role1.grade = 27;
 
         Role role2 = new Role();
-        data = Resources.Load<RoleData>("Scriptable/Role/Boss/" + ranks[1]);
+        data = Resources.Load<RoleData>("Scriptable/Role/Boss/" + bossNames[1]);
         role2.load(data);
         role2.grade = 27;
 
@@ -304,9 +302,9 @@ public class World : MonoBehaviour
                     if (UnityEngine.Random.Range(0f, 1f) < 0.025)
                     {
                         string[] items = { "破烂烧火棍", "老爷爷戒指", "聚灵珠" };
-                        var name2 = items[UnityEngine.Random.Range(0, items.Length)];
-                        GlobalUiMgr.Instance.tipJs.showAlert("获得了<color=red>" + name2 + "</color>");
-                        GlobalStoreMgr.Instance.AddItem(name2, 2);
+                        var itemName = items[UnityEngine.Random.Range(0, items.Length)];
+                        GlobalUiMgr.Instance.tipJs.showAlert("获得了<color=red>" + itemName + "</color>");
+                        GlobalStoreMgr.Instance.AddItem(itemName, 2);
                     }
                 }
             });
@@ -344,9 +342,9 @@ public class World : MonoBehaviour
                 if (data["win"] == "1" && UnityEngine.Random.Range(0f, 1f) < 0.015)
                 {
                     string[] items = { "仙人的新衣", "不灵验的戒指", "替死鬼人偶","陈旧的龟壳", "万年老树枝", "脏脏的幸运符", "雷公锤","仙人的大宝剑" };
-                    var name2 = items[UnityEngine.Random.Range(0, items.Length)];
-                    GlobalUiMgr.Instance.tipJs.showAlert("获得了<color=red>" + name2 + "</color>");
-                    GlobalStoreMgr.Instance.AddItem(name2, 2);
+                    var itemName = items[UnityEngine.Random.Range(0, items.Length)];
+                    GlobalUiMgr.Instance.tipJs.showAlert("获得了<color=red>" + itemName + "</color>");
+                    GlobalStoreMgr.Instance.AddItem(itemName, 2);
                 }
             });
             GlobalUiMgr.Instance.pupilsJs.hide();
@@ -388,7 +386,7 @@ public class World : MonoBehaviour
                 "仙·噬血术",
                 "仙·玄月冥体",
             };
-            string sklll = skills[UnityEngine.Random.Range(0, skills.Length)];
+            string skill = skills[UnityEngine.Random.Range(0, skills.Length)];
             // The mirror is a boosted copy: at least grade 21, comprehension ×1.6 truncated (55
             // becomes 88), full battle status and a random xian skill. A win teaches that same
             // skill.
@@ -399,16 +397,16 @@ public class World : MonoBehaviour
             }
             role2.name = "镜像·" + role2.name;
             role2.wuXing = (int)(role2.wuXing * 1.6);
-            role2.xianSkill = sklll;
+            role2.xianSkill = skill;
             role2.battleStatus = 1;
             GlobalUiMgr.Instance.battleJs.fightBoss(role, role2, (Dictionary<string, string> data) =>
             {
                 GlobalDataMgr.Instance.commonInt["lingShi"] -= 50000;
                 if (data["win"] == "1")
                 {
-                    role.xianSkill = sklll;
+                    role.xianSkill = skill;
                     role.jingxiangChallenge = 1;
-                    GlobalUiMgr.Instance.tipJs.showAlert("挑战成功，学会了了<color=#fab27b>" + sklll + "</color>");
+                    GlobalUiMgr.Instance.tipJs.showAlert("挑战成功，学会了了<color=#fab27b>" + skill + "</color>");
                 }
             });
             GlobalUiMgr.Instance.pupilsJs.hide();
@@ -435,23 +433,23 @@ public class World : MonoBehaviour
                 GlobalUiMgr.Instance.tipJs.showAlert("弟子们都不在状态，不愿出战");
                 return;
             }
-            int attackSuccess = 0;
-            int total = 0;
+            int pIndex = 0;
+            int index = 0;
             var list = new List<Dictionary<string, string>>();
-            // total indexes nest members and attackSuccess indexes our fighters. Both move only
+            // index indexes nest members and pIndex indexes our fighters. Both move only
             // inside the fight callback, so the loop ends only if fight calls it before returning.
-            while (total < nest.pupils.Count)
+            while (index < nest.pupils.Count)
             {
-                if (attackSuccess >= pupils.Count) break;
-                var enemy = GlobalDataMgr.Instance.roleIndex[nest.pupils[total]];
+                if (pIndex >= pupils.Count) break;
+                var enemy = GlobalDataMgr.Instance.roleIndex[nest.pupils[index]];
                 // Nest members below 0.4 status are passed over without a fight.
                 if (enemy.battleStatus < 0.4)
                 {
-                    total++;
+                    index++;
                     continue;
                 }
                 var data = new Dictionary<string, int>();
-                data["player"] = pupils[attackSuccess].id;
+                data["player"] = pupils[pIndex].id;
                 data["enemy"] = enemy.id;
                 data["showDetail"] = 0;
                 data["type"] = BattleSystemQuick.BATTALE_TYPE_NORMAL;
@@ -471,11 +469,10 @@ public class World : MonoBehaviour
                                     allItems.Add(item.Value.Name);
                                 }
                             }
-                            var item2 = allItems[UnityEngine.Random.Range(0, allItems.Count)];
-                            item2 = "兽血-" + item2;
-                            GlobalStoreMgr.Instance.AddItem(item2, 4);
-                            var t3 = "获得" + item2;
-                            GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, t3);
+                            var itemName = allItems[UnityEngine.Random.Range(0, allItems.Count)];
+                            itemName = "兽血-" + itemName;
+                            GlobalStoreMgr.Instance.AddItem(itemName, 4);
+                            GlobalUiMgr.Instance.showEvent(GlobalUiMgr.EVENT_UI_GOOD, "获得" + itemName);
                         }
                         float pchp = float.Parse(data["pchp"]);
                         float pmhp = float.Parse(data["pmhp"]);
@@ -483,9 +480,9 @@ public class World : MonoBehaviour
                         // next disciple.
                         if (pchp / pmhp < 0.5)
                         {
-                            attackSuccess++;
+                            pIndex++;
                         }
-                        total++;
+                        index++;
                     }
                     else
                     {
@@ -495,9 +492,9 @@ public class World : MonoBehaviour
                         float emhp = float.Parse(data["emhp"]);
                         if (echp / emhp < 0.5)
                         {
-                            total++;
+                            index++;
                         }
-                        attackSuccess++;
+                        pIndex++;
                     }
                     list.Add(data);
                 });
@@ -526,10 +523,10 @@ public class World : MonoBehaviour
         // One random equipment drop for the current challenge level (amount 2), then three blood
         // draws (amount 4 each), which may repeat.
         String[] items = GlobalDataMgr.Instance.gangs[Gangs.MONSTER_NEST_ID].getDropEquip(challengeLv);
-        var nei = items[UnityEngine.Random.Range(0, items.Length)];
+        var equip = items[UnityEngine.Random.Range(0, items.Length)];
         var strs = new List<string>();
-        strs.Add(nei);
-        GlobalStoreMgr.Instance.AddItem(nei, 2);
+        strs.Add(equip);
+        GlobalStoreMgr.Instance.AddItem(equip, 2);
         List<string> allItems = new List<string>();
         foreach (var item in GlobalStoreMgr.Instance.preloadFeature)
         {

@@ -16,7 +16,7 @@ namespace Script.Scene
             public void addEvent()
             {
                 // The event role is always drawn from sect 1, the player's sect.
-                Role ord = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].getRandomRole();
+                Role role = Singleton<GlobalDataMgr>.Instance.gangs[Gangs.OUR_GANG_ID].getRandomRole();
                 Dictionary<int, WorldEventBase> tmpPreLoadEvent = Singleton<GlobalStoreMgr>.Instance.preloadEvent;
                 Dictionary<int, EventEntity> tmpEvents = Singleton<GlobalDataMgr>.Instance.events;
 
@@ -42,15 +42,15 @@ namespace Script.Scene
                 }
                 int torand = UnityEngine.Random.Range(0, globalEvents.Count);
 
-                EventEntity test = new EventEntity(globalEvents[torand]);
-                test.Role = ord;
-                test.leftTime = test.duration;
+                EventEntity newEvent = new EventEntity(globalEvents[torand]);
+                newEvent.Role = role;
+                newEvent.leftTime = newEvent.duration;
                 // A duration of 0 would expire at once, so it falls back to 60.
-                if (test.leftTime == 0)
+                if (newEvent.leftTime == 0)
                 {
-                    test.leftTime = 60;
+                    newEvent.leftTime = 60;
                 }
-                tmpEvents.Add(test.id, test);
+                tmpEvents.Add(newEvent.id, newEvent);
             }
             public void loadEvent()
             { 
@@ -118,9 +118,9 @@ namespace Script.Scene
                                 // The float Random.Range includes both ends, so the change is -50%
                                 // to +100% of maxLingQi[grade]. With a base of 200 and -0.25, the
                                 // cast gives -50.
-                                float randomVaule = UnityEngine.Random.Range(-0.5f, 1);
+                                float randomValue = UnityEngine.Random.Range(-0.5f, 1);
                                 int addLingqiBase = Singleton<GlobalDataMgr>.Instance.maxLingQi[e.Role.grade];
-                                int addLingqi = (int)(addLingqiBase * randomVaule);
+                                int addLingqi = (int)(addLingqiBase * randomValue);
 
                                 e.Role.lingqi += addLingqi;
 
@@ -129,7 +129,7 @@ namespace Script.Scene
                                 {
                                     e.Role.lingqi = 0;
                                 }
-                                if (randomVaule <= 0)
+                                if (randomValue <= 0)
                                 {
                                     addLingqi = -addLingqi;
 
@@ -145,21 +145,21 @@ namespace Script.Scene
 
                                 // Draws -10 to 29, since the max is excluded. A draw of 0 uses the
                                 // loss message.
-                                int random3 = UnityEngine.Random.Range(-10, 30);
+                                int tuPoChange = UnityEngine.Random.Range(-10, 30);
 
-                                e.Role.tuPo += random3;
+                                e.Role.tuPo += tuPoChange;
                                 // The breakthrough rate is floored at 5.
                                 if (e.Role.tuPo < 5)
                                 {
                                     e.Role.tuPo = 5;
                                 }
-                                if(random3 <= 0)
+                                if(tuPoChange <= 0)
                                 {
-                                    des.text = "<color=green>"+ e.Role.name +"</color>走火入魔，突破率降低" + (-random3) + "%";
+                                    des.text = "<color=green>"+ e.Role.name +"</color>走火入魔，突破率降低" + (-tuPoChange) + "%";
                                 }
                                 else
                                 {
-                                    des.text = "<color=green>" + e.Role.name + "</color>有所感悟，突破率提升" + random3 + "%";
+                                    des.text = "<color=green>" + e.Role.name + "</color>有所感悟，突破率提升" + tuPoChange + "%";
                                 }
 
                                 break;
@@ -178,11 +178,11 @@ namespace Script.Scene
                             case EventResult.门派关系:
                                 // Draws sect ids 2 to 8, never the player's sect or sects 0 and
                                 // -1.
-                                int randomGang1 = UnityEngine.Random.Range(2, 9);
-                                string gangName = Singleton<GlobalDataMgr>.Instance.gangs[randomGang1].name;
+                                int gangId = UnityEngine.Random.Range(2, 9);
+                                string gangName = Singleton<GlobalDataMgr>.Instance.gangs[gangId].name;
                                 des.text = des.text.Replace(EventEntity.menpaiPh, "<color=red>" + gangName + "</color>");
                                 int curWaijiao = System.Convert.ToInt32(e.result);
-                                Singleton<GlobalDataMgr>.Instance.gangs[randomGang1].waiJiao += curWaijiao;
+                                Singleton<GlobalDataMgr>.Instance.gangs[gangId].waiJiao += curWaijiao;
                                 if (curWaijiao < 0)
                                 {
                                     curWaijiao = -curWaijiao;
