@@ -293,7 +293,7 @@ public class EventHappen{
 			if(r.SuoShu == 0){
 				// The value is 1 to 7, and 1 (the player sect) is skipped.
 				int gi = UnityEngine.Random.Range(1, 8);
-				if(gi == 1){
+				if(gi == Gangs.OUR_GANG_ID){
 					continue;
 				}
 				Gangs g = Singleton<GlobalDataMgr>.Instance.gangs[gi];
