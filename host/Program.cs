@@ -137,7 +137,7 @@ public static class Program
     {
         var go = target.gameObject;
         var dropdown = go.GetComponentsInChildren<Dropdown>().FirstOrDefault(d => d.gameObject == go);
-        var toggle = go.GetComponentsInChildren<Toggle>().FirstOrDefault(d => d.gameObject == go);
+        var toggle = go.GetComponentsInChildren<Toggle>().FirstOrDefault(t => t.gameObject == go);
         if (dropdown != null) dropdown.value = int.Parse(value);
         else if (toggle != null) toggle.isOn = bool.Parse(value);
         else go.GetComponent<InputField>().text = value;
